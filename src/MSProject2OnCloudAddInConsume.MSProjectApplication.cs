@@ -8,13 +8,12 @@ using System.Net;
 using System.Linq;
 using System.Drawing;
 using Project_and_RenriVio_Synch.Properties;
-using Project_and_RenriVio_Synch.Extension.RenriVioObject;
+using static Project_and_RenriVio_Synch.Extension.RenriVioObject;
 using System.Net.Http;
 using Microsoft.VisualBasic;
 using Newtonsoft.Json.Linq;
 using System.Threading.Tasks;
 using Task = Microsoft.Office.Interop.MSProject.Task;
-using Project_and_RenriVio_Synch.Extension.Utility;
 using Newtonsoft.Json;
 using System.Globalization;
 

@@ -11,9 +11,7 @@ using Microsoft.Web.WebView2.WinForms;
 using Microsoft.Web.WebView2.Core;
 using System.Net;
 
-using Charts = RenriVioConnector.Charts;
 using Microsoft.Office.Core;
-using Resources = RenriVioConnector.Resources;
 
 namespace Project_and_RenriVio_Synch
 {
@@ -59,8 +57,8 @@ namespace Project_and_RenriVio_Synch
                                 resourceManagerIDs = renriVioCode.GetPlanSharedWithUserId(planId);
                             }
                             Dictionary<string, string> renriVioResourcesCustomFields = renriVioCode.GetRenriVioResourcesCustomFields();
-                            Dictionary<string, string> renriVioResourcesCustomValueLists = renriVioCode.GetRenriVioResourcesCustomFields(listOnly: true);
-                            Dictionary<string, string> renriVioResourcesMultiValuedCustomFields = renriVioCode.GetRenriVioResourcesCustomFields(multiValuedOnly: true);
+                            Dictionary<string, string> renriVioResourcesCustomValueLists = renriVioCode.GetRenriVioResourcesCustomFields(getChoices: true);
+                            Dictionary<string, string> renriVioResourcesMultiValuedCustomFields = renriVioCode.GetRenriVioResourcesCustomFields(getFieldsType: true);
 
 
                             FormMapResources2 frmMapResources = new FormMapResources2(renriVioResources, mppResources, renriVioResourcesCustomFields, renriVioResourcesCustomValueLists, renriVioResourcesMultiValuedCustomFields, resourceManagerIDs, renriVioCostCategories);

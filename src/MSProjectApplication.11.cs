@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.MSProject;
-using Microsoft.VisualStudio.Tools.Applications.Runtime;
+using Exception = System.Exception;
 
 namespace Project_and_RenriVio_Synch
 {

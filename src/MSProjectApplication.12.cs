@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 using IO = System.IO;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.MSProject;
-using Microsoft.VisualStudio.Tools.Applications.Runtime;
+using Exception = System.Exception;
 using RestSharp;
 using System;
 using System.Collections.Generic;

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using RenriVio_Project_Integration_Dll;
 using System.Security.Permissions;
-using RenriVio_Project_Integration.Windows.Task;
 using System.Configuration;
 using Newtonsoft.Json.Linq;
 

@@ -2,20 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Office.Interop.MSProject;
-using Microsoft.Office.Tools.Ribbon;
 using Office = Microsoft.Office.Core;
 using Project_and_RenriVio_Synch.Forms;
 using System.Windows.Forms;
 using Project_and_RenriVio_Synch.Extension;
-using Project_and_RenriVio_Synch.Extension.Enums;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using Project_and_RenriVio_Synch.Extension.RenriVioObject;
+using static Project_and_RenriVio_Synch.Extension.RenriVioObject;
 using RestSharp;
 using Microsoft.Web.WebView2.WinForms;
 using System.Net;
 using Microsoft.Web.WebView2.Core;
-using Project_and_RenriVio_Synch.BackgroundCode;
 
 namespace Project_and_RenriVio_Synch
 {

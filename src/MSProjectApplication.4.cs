@@ -1,10 +1,10 @@
-using Microsoft.Office.Tools.Ribbon;
 using System;
 using Microsoft.Office.Core;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using core = Microsoft.Office.Core;
 using Microsoft.Office.Interop.MSProject;
+using Exception = System.Exception;
 using Newtonsoft.Json.Linq;
 using System.Net;
 using Newtonsoft.Json;
@@ -38,7 +38,7 @@ namespace Project_and_RenriVio_Synch
                     // field constant.
                     if (MSProjectFields.FieldsNeedingSpaces.Contains(text))
                     {
-                        text = this.AddSpacesToFieldName(text);
+                        text = AddSpacesToFieldName(text);
                     }
                     PjCustomField pjCustomField = (PjCustomField)MSProjectApplication._App.FieldNameToFieldConstant(text, PjFieldType.pjTask);
                     try

@@ -12,8 +12,6 @@ using System.Text.RegularExpressions;
 using RestSharp.Serialization.Json;
 using RestSharp.Authenticators;
 using RestSharp.Deserializers;
-using static Project_and_RenriVio_Synch.ConnectionInformation;
-using static Project_and_RenriVio_Synch.MSProjectApplication.TaskUpdateChangedFieldsList;
 
 namespace Project_and_RenriVio_Synch
 {

@@ -25,7 +25,7 @@ namespace Project_and_RenriVio_Synch
 			foreach (dynamic resource in JsonConvert.DeserializeObject(renriVioResources))
 			{
 				MSProjectApplication.RenriVioRes renriVioRes = new MSProjectApplication.RenriVioRes();
-				string name = this.ReplaceResourceNameSpecialCharacter(resource.name.ToString());
+				string name = ReplaceResourceNameSpecialCharacter(resource.name.ToString());
 				renriVioRes.Name = name;
 				renriVioRes.Userid = resource.userid.ToString();
 				// TryParse accepts only "True" or "False" in any case. Any other text leaves the

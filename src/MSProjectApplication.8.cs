@@ -1,5 +1,6 @@
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.MSProject;
+using Exception = System.Exception;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Project_and_RenriVio_Synch.Extension;

@@ -1,8 +1,7 @@
 using MSProject = Microsoft.Office.Interop.MSProject;
 using Newtonsoft.Json.Linq;
-using Project_and_RenriVio_Synch.Authentication;
 using Project_and_RenriVio_Synch.Extension;
-using Project_and_RenriVio_Synch.Extension.RenriVioObject;
+using static Project_and_RenriVio_Synch.Extension.RenriVioObject;
 using RestSharp;
 using System;
 using System.Collections;
@@ -12,7 +11,6 @@ using System.Diagnostics.Eventing.Reader;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Windows.Forms;
-using static Project_and_RenriVio_Synch.Extension.RenriVioCode.CostTableID;
 
 namespace Project_and_RenriVio_Synch
 {

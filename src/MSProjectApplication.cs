@@ -8,13 +8,13 @@ using System.Reflection;
 
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.MSProject;
+using Exception = System.Exception;
 
 using Newtonsoft.Json;
 
 using Formatting = Newtonsoft.Json.Formatting;
 
 using System.Diagnostics;
-using Microsoft.VisualStudio.Tools.Applications.Runtime;
 using System.Windows.Forms;
 using ListView = System.Windows.Forms.ListView;
 using Project_and_RenriVio_Synch.Properties;
@@ -400,7 +400,7 @@ namespace Project_and_RenriVio_Synch
 
         private static Dictionary<string, string> GetAvailableRenriVioLocations(bool IsDebugMode)
         {
-            string url = "https://global.example/api/globalitems/environments";
+            string url = ConfigurationManager.AppSettings["EnvironmentsURL"];
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls
                 | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 

@@ -144,6 +144,10 @@ namespace Project_and_RenriVio_Synch
                     {
                         msApp.PublishProgressInformation(_cookies);
                     }
+                    if (control.Id == "Synch_Choices" && _cookies != null && !string.IsNullOrEmpty(msApp._configID))
+                    {
+                        msApp.SynchMappedChoiceFieldsValuesToMPP(_cookies, false, true);
+                    }
                 }
             }
         }

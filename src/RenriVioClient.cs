@@ -20,7 +20,7 @@ namespace Project_and_RenriVio_Synch
             _cookies = cookies;
         }
 
-        public object ExecuteQuery(string query, string verb, string body, string configID, bool hasParam=false, string contentType="application/json", bool isPing = false)
+        public string ExecuteQuery(string query, string verb, string body, string configID, bool hasParam=false, string contentType="application/json", bool isPing = false)
         {
 
             var request = new RestRequest();

@@ -1,8 +1,6 @@
-using Microsoft.Office.Tools.Ribbon;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Project_and_RenriVio_Synch.Extension.RenriVioObject;
-using Project_and_RenriVio_Synch.Extension.ProjectObject;
+using static Project_and_RenriVio_Synch.Extension.RenriVioObject;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Microsoft.VisualStudio.Tools.Applications.Runtime;
 using RestSharp;
 using RestSharp.Serialization.Json;
 using Newtonsoft.Json;

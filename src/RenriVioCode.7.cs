@@ -2,17 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Threading.Tasks;
-using Project_and_RenriVio_Synch.Extension.RenriVioObject;
+using static Project_and_RenriVio_Synch.Extension.RenriVioObject;
 
 using Microsoft.Office.Interop.MSProject;
 using System.Linq;
 using RestSharp;
 using Newtonsoft.Json;
-using Microsoft.Office.Tools.Ribbon;
 using Microsoft.Web.WebView2.Core;
 using System.Collections.Concurrent;
-using Project_and_RenriVio_Synch.Extension.DataHandler;
-using Project_and_RenriVio_Synch.ProjectObject;
 using Newtonsoft.Json.Serialization;
 
 namespace Project_and_RenriVio_Synch

@@ -17,7 +17,7 @@ namespace Project_and_RenriVio_Synch
         /// Returns "id+name" from the first two columns of the chosen row, for example "42+Alpha",
         /// or an empty string when nothing is chosen or the dialog is not closed with Ok.
         /// </summary>
-        public static string ChooseRenriVioListObjects_2(System.Data.DataTable dt, string objectName, string objectNamePlural, string okButtonText = "Ok")
+        public static string ChooseRenriVioListObjects(System.Data.DataTable dt, string objectName, string objectNamePlural, string okButtonText = "Ok")
         {
             List<ListViewItem> items = new List<ListViewItem>();
 

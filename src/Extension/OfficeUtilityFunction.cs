@@ -1,6 +1,5 @@
 using Microsoft.Office.Interop.MSProject;
-using Project_and_RenriVio_Synch.CommonClass;
-using Project_and_RenriVio_Synch.Sync;
+using Exception = System.Exception;
 using System;
 
 namespace Project_and_RenriVio_Synch.Extension
