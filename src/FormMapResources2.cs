@@ -102,7 +102,7 @@ namespace Project_and_RenriVio_Synch
             string fieldType;
             if (_customFieldsTypes.TryGetValue(_filterField, out fieldType) && fieldType == "MULTICHOICE")
             {
-                return value.ToString().IndexOf(_filterText, StringComparison.OrdinalIgnoreCase) >= 0;
+                return value is JArray ? value.Any(x => string.Equals(x.ToString(), _filterText, StringComparison.OrdinalIgnoreCase)) : value.ToString().IndexOf(_filterText, StringComparison.OrdinalIgnoreCase) >= 0;
             }
             string choiceId = GetChoices(_filterField).FirstOrDefault(x => x.Value == _filterText).Key;
             return string.Equals(value.ToString(), _filterText, StringComparison.OrdinalIgnoreCase) || (choiceId != null && value.ToString() == choiceId);
