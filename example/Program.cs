@@ -29,7 +29,18 @@ namespace Example
                 var control = new RibbonControl((string)element.Attribute("id"));
                 var button = new Button { Text = (string)element.Attribute("label"), AutoSize = true };
                 tips.SetToolTip(button, (string)Callback(ribbon, element, "getScreentip", control));
-                button.Click += (sender, e) => Callback(ribbon, element, "onAction", control);
+                button.Click += (sender, e) =>
+                {
+                    try
+                    {
+                        Callback(ribbon, element, "onAction", control);
+                    }
+                    catch (System.Reflection.TargetInvocationException ex)
+                    {
+                        // As Project does with add-in errors: the error is shown and the host goes on.
+                        MessageBox.Show(ex.InnerException.Message, "Add-in error");
+                    }
+                };
                 bar.Controls.Add(button);
             }
             var save = new Button { Text = "Save", AutoSize = true };
