@@ -21,6 +21,7 @@ namespace Project_and_RenriVio_Synch.Tests
     {
         public const string GroupId = "0c9a4e27-6b1d-4f3a-8e52-7d1c3b9f2a10";
         public const string PlanId = "4d7f2a9c-8e1b-4c6d-9a3f-5b2e8c1d7f40";
+        public const int Port = 5123;
         public static readonly string Root = FindRoot();
         public readonly RenriVioService Service;
         public readonly MSProject.Application App;
@@ -38,7 +39,7 @@ namespace Project_and_RenriVio_Synch.Tests
         {
             JObject data = JObject.Parse(File.ReadAllText(Path.Combine(Root, "stubs", "RenriVioServer", "sample-data.json")));
             editData?.Invoke(data);
-            Service = new RenriVioService(5123, data) { PublishStepDelay = TimeSpan.FromMilliseconds(20) };
+            Service = new RenriVioService(Port, data) { PublishStepDelay = TimeSpan.FromMilliseconds(20) };
             Service.Start();
 
             JObject project = JObject.Parse(File.ReadAllText(Path.Combine(Root, "example", "Sample Plan.mpp")));

@@ -25,7 +25,7 @@ namespace Project_and_RenriVio_Synch.Tests
         public void ConnectLinksGroupAndPlan()
         {
             using (var session = new AddInSession(linked: false, editProject: project =>
-                AddProperty((Newtonsoft.Json.Linq.JArray)project["DocumentProperties"], "RenriVio Instance URL", "http://127.0.0.1:5123/")))
+                AddProperty((Newtonsoft.Json.Linq.JArray)project["DocumentProperties"], "RenriVio Instance URL", "http://127.0.0.1:" + Port + "/")))
             {
                 session.Click("Connect_Synch",
                     ("RenriVio Groups", Pick("Harbor Works", "Ok")),
