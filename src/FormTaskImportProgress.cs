@@ -10,6 +10,17 @@ namespace Project_and_RenriVio_Synch
             InitializeComponent();
         }
 
+        // Mono's ShowDialog disables every open form, this one too when it was shown before, as the update does;
+        // a disabled form cannot close.
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            if (this.Visible && this.Modal && !this.Enabled)
+            {
+                this.Enabled = true;
+            }
+            base.OnVisibleChanged(e);
+        }
+
         private System.ComponentModel.IContainer components = null;
 
         protected override void Dispose(bool disposing)

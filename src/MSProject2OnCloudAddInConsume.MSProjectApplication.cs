@@ -100,7 +100,7 @@ namespace Project_and_RenriVio_Synch
                                                 dt.Columns.Add("Resource Names");
                                                 dt.Columns.Add("MPPResourcesOBJ_Hidden", typeof(object));
                                                 dt.Columns.Add("MPPTaskOBJ_Hidden", typeof(Task));
-                                                dt.Columns.Add("MPPTaskMapping_Hidden", typeof(Dictionary<string, string>));
+                                                dt.Columns.Add("MPPTaskMapping_Hidden", typeof(object));
                                                 dt.Columns.Add("RenriVioPlanID_Hidden", typeof(string));
                                                 dt.Columns.Add("RenriVioTaskID_Hidden", typeof(string));
 

@@ -140,10 +140,13 @@ namespace Project_and_RenriVio_Synch.Tests
             Assert.Empty(pending.Select(p => p.Caption));
         }
 
-        /// <summary>Presses the button with this text.</summary>
+        /// <summary>
+        /// Presses the button with this text once the answering tick is over: Mono does not tick the timer again
+        /// while a tick waits on a dialog that the press opens.
+        /// </summary>
         public static Action<Form> Press(string text)
         {
-            return form => Find<Button>(form).First(b => b.Text.Replace("&", "") == text).PerformClick();
+            return form => form.BeginInvoke(new Action(() => Find<Button>(form).First(b => b.Text.Replace("&", "") == text).PerformClick()));
         }
 
         /// <summary>Selects the list row that shows this text, then presses the button.</summary>

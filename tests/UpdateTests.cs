@@ -1,0 +1,132 @@
+using System;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using static Project_and_RenriVio_Synch.Tests.AddInSession;
+using MSProject = Microsoft.Office.Interop.MSProject;
+
+namespace Project_and_RenriVio_Synch.Tests
+{
+    public class UpdateTests
+    {
+        private const string Dana = "5e0b7c1a-3f2d-4c8e-9a61-0d2f4b6a8c01";
+
+        [Fact]
+        public void UpdateAppliesAcceptedCreatesNewSkipsRejectedAndSendsApprovalsOnSave()
+        {
+            using (var session = new AddInSession(data =>
+            {
+                JArray tasks = Tasks(data);
+                tasks[0]["StatusUpdate"] = Pending(new JObject { ["PercentComplete"] = "40", ["Priority"] = "3" });
+                tasks[1]["StatusUpdate"]["CalcFields"]["EndDate"] = "2026-03-20T12:00:00";
+                tasks.Add(ServiceTask("Inspect piles", null, new JObject { ["PercentComplete"] = "10", ["Priority"] = "2" }));
+                tasks[2]["Assignments"] = new JArray(new JObject { ["ResourceId"] = Dana, ["Units"] = 50 });
+                tasks.Add(ServiceTask("Removed fence", "0badc0de-0000-4000-8000-000000000001", new JObject { ["PercentComplete"] = "90" }));
+            }, project => project["Resources"][0]["Text30"] = Dana))
+            {
+                session.Service.SetTrial(GroupId, true);
+                session.Click("Update_Synch",
+                    ("Update Tasks", form => Decide(form, "Survey pier")),
+                    ("Update Task Progress", Press("Close")),
+                    ("Republish Tasks", Press("No")));
+                session.App.FileSave();
+
+                MSProject.Task accepted = Task(session, "Replace decking"), rejected = Task(session, "Survey pier"), created = Task(session, "Inspect piles");
+                Assert.Equal(60.0, (double)accepted.PercentComplete);
+                Assert.Equal("High", accepted.Text1);
+                Assert.Equal(new DateTime(2026, 3, 20, 17, 0, 0), (DateTime)accepted.Finish);
+                Assert.Equal(100.0, (double)rejected.PercentComplete);
+                Assert.Equal("", rejected.Text1);
+                Assert.Equal(10.0, (double)created.PercentComplete);
+                Assert.Equal("Medium", created.Text1);
+                Assert.Equal("Dana Reyes", created.Assignments.Cast<MSProject.Assignment>().Single().Resource.Name);
+                Assert.Equal(0.5, (double)created.Assignments[1].Units);
+                Assert.Null(Task(session, "Removed fence"));
+
+                JArray service = session.Service.GetTasks(PlanId);
+                JToken survey = Service(service, "Survey pier"), decking = Service(service, "Replace decking"), piles = Service(service, "Inspect piles");
+                Assert.Null(survey["StatusUpdate"]);
+                Assert.Equal("100", (string)survey["Fields"]["PercentComplete"]);
+                Assert.Null(decking["StatusUpdate"]);
+                Assert.Equal("60", (string)decking["Fields"]["PercentComplete"]);
+                Assert.Equal("2026-03-20T12:00:00", (string)decking["Fields"]["EndDate"]);
+                Assert.Null(piles["StatusUpdate"]);
+                Assert.Equal(created.Guid.ToLower(), (string)piles["Fields"]["taskUID"]);
+                Assert.NotNull(Service(service, "Removed fence")["StatusUpdate"]);
+            }
+        }
+
+        [Theory]
+        [InlineData(0, "")]
+        [InlineData(1, "P2")]
+        public void UpdateBringsBackOnlyFieldsMappedTowardsTheProjectAndAProgressBucketAsItsCode(int direction, string text2)
+        {
+            using (var session = new AddInSession(data =>
+            {
+                JObject group = (JObject)data["Groups"][0];
+                ((JArray)group["TaskFields"]).Add(new JObject { ["InternalName"] = "Progress", ["DisplayName"] = "Progress", ["ColumnType"] = 11 });
+                ((JArray)group["ConnectorApp"]["FieldMapping"]).Add(new JObject { ["RenriVioField"] = "Progress", ["MPPField"] = "Text2", ["Direction"] = direction });
+                Tasks(data)[1]["StatusUpdate"]["Fields"]["Progress"] = "P2|In progress";
+            }))
+            {
+                session.Service.SetTrial(GroupId, true);
+                session.Click("Update_Synch",
+                    ("Update Tasks", form => Decide(form, null)),
+                    ("Update Task Progress", Press("Close")),
+                    ("Republish Tasks", Press("No")));
+                session.App.FileSave();
+                Assert.Equal(text2, Task(session, "Replace decking").Text2);
+                Assert.Equal(60.0, (double)Task(session, "Replace decking").PercentComplete);
+            }
+        }
+
+        [Fact]
+        public void StartOffersANewerInstallerAndDownloadOpensItsAddress()
+        {
+            string opened = RecordOpening(ConfigurationManager.AppSettings["InstallerDownloadURL"]);
+            using (var session = new AddInSession(data => data["Installer"]["Version"]["Update"] = 1, null, true,
+                ("Download Update", Press("Download"))))
+            {
+                System.Threading.Thread.Sleep(500);
+                Assert.Single(File.ReadAllLines(opened));
+            }
+        }
+
+        private static JArray Tasks(JObject data) => (JArray)data["Groups"][0]["Plans"][0]["Tasks"];
+
+        private static JObject Pending(JObject fields) => new JObject { ["HasUpdates"] = true, ["Fields"] = fields };
+
+        private static JObject ServiceTask(string name, string taskUid, JObject update)
+        {
+            var fields = new JObject();
+            if (taskUid != null)
+            {
+                fields["taskUID"] = taskUid;
+            }
+            return new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["Name"] = name, ["WorkTypeId"] = "a3f1c5d7-2b4e-4a6c-8d0e-1f3a5c7e9b21",
+                ["Fields"] = fields, ["StatusUpdate"] = Pending(update)
+            };
+        }
+
+        // Rejects the row named reject, accepts every other row listed, and presses Update.
+        private static void Decide(Form form, string reject)
+        {
+            DataGridView grid = Find<DataGridView>(form).Single();
+            foreach (DataGridViewRow row in grid.Rows)
+            {
+                row.Cells[(string)row.Cells["Task Name"].Value == reject ? "Reject" : "Select"].Value = true;
+            }
+            Press("Update")(form);
+        }
+
+        private static MSProject.Task Task(AddInSession session, string name) =>
+            session.App.ActiveProject.Tasks.Cast<MSProject.Task>().FirstOrDefault(t => t != null && t.Name == name);
+
+        private static JToken Service(JArray tasks, string name) => tasks.Single(t => (string)t["Name"] == name);
+    }
+}
