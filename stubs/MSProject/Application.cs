@@ -16,8 +16,6 @@ namespace Microsoft.Office.Interop.MSProject
 
     public class Application : _MSProject
     {
-        private string undoTransaction;
-
         public Application(string projectFilePath)
         {
             ActiveProject = ProjectFile.Load(this, projectFilePath);
@@ -36,9 +34,14 @@ namespace Microsoft.Office.Interop.MSProject
 
         public void BaseCalendarCreate(string Name) => ActiveProject.CreateCalendar(Name);
 
-        public void OpenUndoTransaction(string Label) => undoTransaction = Label;
+        // The stand-in keeps no undo history, so grouping edits into one undo step has nothing to do.
+        public void OpenUndoTransaction(string Label)
+        {
+        }
 
-        public void CloseUndoTransaction() => undoTransaction = null;
+        public void CloseUndoTransaction()
+        {
+        }
 
         // Names resolve without regard to spaces or case, then through custom field names (aliases).
         public PjField FieldNameToFieldConstant(string FieldName, PjFieldType FieldType = PjFieldType.pjTask)
