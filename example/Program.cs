@@ -15,6 +15,10 @@ namespace Example
         [STAThread]
         private static void Main(string[] args)
         {
+            // As Project does with add-in errors, in a ribbon callback or in one of the add-in's forms:
+            // the error is shown and the host goes on.
+            Application.ThreadException += (sender, e) =>
+                MessageBox.Show((e.Exception as System.Reflection.TargetInvocationException)?.InnerException.Message ?? e.Exception.Message, "Add-in error");
             var app = new MSProject.Application(args.Length > 0 ? args[0] : "Sample Plan.mpp");
             var addIn = new ThisAddIn { Application = app };
             addIn.ThisAddIn_Startup(addIn, EventArgs.Empty);
@@ -29,18 +33,7 @@ namespace Example
                 var control = new RibbonControl((string)element.Attribute("id"));
                 var button = new Button { Text = (string)element.Attribute("label"), AutoSize = true };
                 tips.SetToolTip(button, (string)Callback(ribbon, element, "getScreentip", control));
-                button.Click += (sender, e) =>
-                {
-                    try
-                    {
-                        Callback(ribbon, element, "onAction", control);
-                    }
-                    catch (System.Reflection.TargetInvocationException ex)
-                    {
-                        // As Project does with add-in errors: the error is shown and the host goes on.
-                        MessageBox.Show(ex.InnerException.Message, "Add-in error");
-                    }
-                };
+                button.Click += (sender, e) => Callback(ribbon, element, "onAction", control);
                 bar.Controls.Add(button);
             }
             var save = new Button { Text = "Save", AutoSize = true };

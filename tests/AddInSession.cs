@@ -29,6 +29,8 @@ namespace Project_and_RenriVio_Synch.Tests
         public readonly string ProjectFile;
         public readonly List<string> Seen = new List<string>();
         public readonly List<string> Messages = new List<string>();
+        private static readonly string StartDirectory = Directory.GetCurrentDirectory();
+        private static string openerFolder;
 
         /// <summary>
         /// The service holds the sample data, changed by editData; the project is the example's sample plan,
@@ -41,28 +43,35 @@ namespace Project_and_RenriVio_Synch.Tests
             editData?.Invoke(data);
             Service = new RenriVioService(Port, data) { PublishStepDelay = TimeSpan.FromMilliseconds(20) };
             Service.Start();
-
-            JObject project = JObject.Parse(File.ReadAllText(Path.Combine(Root, "example", "Sample Plan.mpp")));
-            var properties = new JArray();
-            if (linked)
+            try
             {
-                AddProperty(properties, "RenriVio Instance URL", Service.BaseUrl);
-                AddProperty(properties, "RenriVio Config ID", GroupId);
-                AddProperty(properties, "RenriVio Group Name", "Harbor Works");
-                AddProperty(properties, "RenriVio Plan ID", PlanId);
-                AddProperty(properties, "RenriVio Plan Name", "Pier Renovation");
-            }
-            project["DocumentProperties"] = properties;
-            editProject?.Invoke(project);
-            string folder = Path.Combine(Path.GetTempPath(), "renrivio-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            ProjectFile = Path.Combine(folder, "Test Plan.mpp");
-            File.WriteAllText(ProjectFile, project.ToString());
+                JObject project = JObject.Parse(File.ReadAllText(Path.Combine(Root, "example", "Sample Plan.mpp")));
+                var properties = new JArray();
+                if (linked)
+                {
+                    AddProperty(properties, "RenriVio Instance URL", Service.BaseUrl);
+                    AddProperty(properties, "RenriVio Config ID", GroupId);
+                    AddProperty(properties, "RenriVio Group Name", "Harbor Works");
+                    AddProperty(properties, "RenriVio Plan ID", PlanId);
+                    AddProperty(properties, "RenriVio Plan Name", "Pier Renovation");
+                }
+                project["DocumentProperties"] = properties;
+                editProject?.Invoke(project);
+                string folder = Path.Combine(Path.GetTempPath(), "renrivio-tests", Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(folder);
+                ProjectFile = Path.Combine(folder, "Test Plan.mpp");
+                File.WriteAllText(ProjectFile, project.ToString());
 
-            App = new MSProject.Application(ProjectFile);
-            var addIn = new ThisAddIn { Application = App };
-            Run(() => addIn.ThisAddIn_Startup(addIn, EventArgs.Empty), startupAnswers);
-            Ribbon = (MainRibbon)addIn.CreateRibbonExtensibilityObject();
+                App = new MSProject.Application(ProjectFile);
+                var addIn = new ThisAddIn { Application = App };
+                Run(() => addIn.ThisAddIn_Startup(addIn, EventArgs.Empty), startupAnswers);
+                Ribbon = (MainRibbon)addIn.CreateRibbonExtensibilityObject();
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
         }
 
         public static void AddProperty(JArray properties, string name, string value)
@@ -168,7 +177,7 @@ namespace Project_and_RenriVio_Synch.Tests
         /// </summary>
         public static string RecordOpening(string address)
         {
-            string folder = Path.Combine(Path.GetTempPath(), "renrivio-tests", Guid.NewGuid().ToString("N"));
+            string folder = openerFolder = Path.Combine(Path.GetTempPath(), "renrivio-tests", Guid.NewGuid().ToString("N"));
             string opener = Path.Combine(folder, address);
             string log = Path.Combine(folder, "opened.log");
             Directory.CreateDirectory(Path.GetDirectoryName(opener));
@@ -176,6 +185,16 @@ namespace Project_and_RenriVio_Synch.Tests
             System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("chmod", "+x '" + opener + "'") { UseShellExecute = false }).WaitForExit();
             Directory.SetCurrentDirectory(folder);
             return log;
+        }
+
+        /// <summary>Waits up to five seconds for the opener to log, then asserts it opened just this address.</summary>
+        public static void AssertOpened(string log, string address)
+        {
+            for (int i = 0; i < 50 && !File.Exists(log); i++)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+            Assert.Equal(new[] { Path.Combine(Path.GetDirectoryName(log), address) }, File.ReadAllLines(log));
         }
 
         public static IEnumerable<T> Find<T>(Control parent) where T : Control
@@ -200,6 +219,15 @@ namespace Project_and_RenriVio_Synch.Tests
                 form.Close();
             }
             Service.Dispose();
+            Directory.SetCurrentDirectory(StartDirectory);
+            foreach (string folder in new[] { Path.GetDirectoryName(ProjectFile), openerFolder })
+            {
+                if (folder != null && Directory.Exists(folder))
+                {
+                    Directory.Delete(folder, true);
+                }
+            }
+            openerFolder = null;
         }
 
         private static string FindRoot()

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using RenriVioServer;
 using Xunit;
@@ -47,14 +45,10 @@ namespace Project_and_RenriVio_Synch.Tests
             using (var session = new AddInSession())
             {
                 session.Service.SetTrial(GroupId, true);
-                string opened = RecordOpening(session.Service.BaseUrl + "?PlanId=" + PlanId
-                    + "&AppId=00000000-0000-0000-0000-000000000001&ConfigId=" + GroupId + "&GridApp=Details");
+                string grid = session.Service.BaseUrl + "?PlanId=" + PlanId + "&AppId=00000000-0000-0000-0000-000000000001&ConfigId=" + GroupId + "&GridApp=Details";
+                string opened = RecordOpening(grid);
                 session.Click("Open_Plan");
-                for (int i = 0; i < 50 && !File.Exists(opened); i++)
-                {
-                    Thread.Sleep(100);
-                }
-                Assert.Single(File.ReadAllLines(opened));
+                AssertOpened(opened, grid);
             }
         }
 

@@ -21,7 +21,8 @@ namespace Project_and_RenriVio_Synch.Tests
         [Fact]
         public void PublishSendsTheProjectTasksToThePlan()
         {
-            using (var session = Session(editProject: p => p["Tasks"][1]["Text1"] = "High"))
+            using (var session = Session(data => Add(data["Groups"][0]["ConnectorApp"]["FieldMapping"], "[{RenriVioField: 'Work', MPPField: 'Work', Direction: 1}]"),
+                p => p["Tasks"][1]["Text1"] = "High"))
             {
                 JObject process = Publish(session, ("Build Team", Press("Publish")));
                 Assert.Contains("queued for publish", session.Messages.Last());
@@ -33,6 +34,7 @@ namespace Project_and_RenriVio_Synch.Tests
                 Assert.Equal(new[] { "Replace decking>Paint railings 2 1 d", "Survey pier>Replace decking 2 0 d" }, Links(session));
                 Assert.Equal(new[] { Dana + " 100 24 0 0", Sam + " 50 40 0 0" }, new[] { survey, decking }.SelectMany(Assignments));
                 Assert.Equal("2026-03-02T08:00:00 2026-03-04T17:00:00 100% 1", string.Join(" ", new[] { "StartDate", "EndDate", "PercentComplete", "Priority" }.Select(f => survey["Fields"][f])));
+                Assert.Null(survey["Fields"]["Work"]);
                 Assert.Equal((string)process["id"], session.Property("RenriVio Publish Process ID"));
                 Assert.Contains((string)process["id"], File.ReadAllText(session.ProjectFile));
                 Assert.Equal("true", session.Property("HasMappedResources"));

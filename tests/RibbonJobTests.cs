@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Xunit;
 using static Project_and_RenriVio_Synch.Tests.AddInSession;
@@ -57,10 +56,10 @@ namespace Project_and_RenriVio_Synch.Tests
         {
             using (var session = new AddInSession())
             {
-                string opened = RecordOpening("https://support.example/hc/en-us/articles/project-connector");
+                const string help = "https://support.example/hc/en-us/articles/project-connector";
+                string opened = RecordOpening(help);
                 session.Click("Help_Link");
-                System.Threading.Thread.Sleep(500);
-                Assert.Single(File.ReadAllLines(opened));
+                AssertOpened(opened, help);
             }
         }
     }

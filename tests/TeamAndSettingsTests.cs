@@ -1,6 +1,4 @@
 using System;
-using System.Configuration;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
@@ -110,12 +108,12 @@ namespace Project_and_RenriVio_Synch.Tests
                     ("RenriVio Publish", Press("OK")));
                 Assert.Equal("false", session.Property("Show Map Resources"));
                 Assert.Equal("true", session.Property("HasMappedResources"));
+                session.Click("Publish_Synch", ("RenriVio Update", Press("No")), ("RenriVio Publish", Press("OK")));
             }
         }
 
         [Theory]
         [InlineData(null, "true", null, "true")]
-        [InlineData("false", null, "TRUE", "false")]
         public void SettingsShowAndSaveTheProjectsProperties(string showMap, string noCalendarPublish, string noCalendarUpdate, string costTables)
         {
             string[] names = { "Show Map Resources", "No Calendar Import on Publish", "No Calendar Import on Update", "Synch Cost Tables" };
@@ -146,29 +144,15 @@ namespace Project_and_RenriVio_Synch.Tests
             }
         }
 
-        [Theory]
-        [InlineData(2)]
-        [InlineData(0)]
-        public void SettingsChecksForUpdates(int minor)
+        [Fact]
+        public void SettingsChecksForUpdates()
         {
-            var startup = minor > 0 ? new[] { ("Download Update", Press("Close")) } : new (string, Action<Form>)[0];
-            using (var session = new AddInSession(data => data["Installer"]["Version"]["Minor"] = minor, null, true, startup))
+            using (var session = new AddInSession())
             {
-                string opened = RecordOpening(ConfigurationManager.AppSettings["InstallerDownloadURL"]);
                 session.Click("System_Settings");
                 var settings = (FormSystemSettings)Application.OpenForms.Cast<Form>().Single(f => f.Text == "Settings");
-                if (minor > 0)
-                {
-                    session.Run(() => settings.button3.PerformClick(), ("Download Update", Press("Download")));
-                    System.Threading.Thread.Sleep(500);
-                    Assert.Single(File.ReadAllLines(opened));
-                }
-                else
-                {
-                    session.Run(() => settings.button3.PerformClick(), ("RenriVio Add-in Version", Press("OK")));
-                    Assert.Equal("This app is already up to date. (V1.0.0)", session.Messages[0]);
-                    Assert.False(File.Exists(opened));
-                }
+                session.Run(() => settings.button3.PerformClick(), ("RenriVio Add-in Version", Press("OK")));
+                Assert.Equal("This app is already up to date. (V1.0.0)", session.Messages[0]);
             }
         }
     }

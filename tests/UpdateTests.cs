@@ -1,6 +1,4 @@
 using System;
-using System.Configuration;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
@@ -36,12 +34,12 @@ namespace Project_and_RenriVio_Synch.Tests
 
                 MSProject.Task accepted = Task(session, "Replace decking"), rejected = Task(session, "Survey pier"), created = Task(session, "Inspect piles");
                 Assert.Equal(60.0, (double)accepted.PercentComplete);
-                Assert.Equal("High", accepted.Text1);
+                Assert.Equal("High", accepted.GetField(MSProject.PjField.pjTaskText1));
                 Assert.Equal(new DateTime(2026, 3, 20, 17, 0, 0), (DateTime)accepted.Finish);
                 Assert.Equal(100.0, (double)rejected.PercentComplete);
-                Assert.Equal("", rejected.Text1);
+                Assert.Equal("", rejected.GetField(MSProject.PjField.pjTaskText1));
                 Assert.Equal(10.0, (double)created.PercentComplete);
-                Assert.Equal("Medium", created.Text1);
+                Assert.Equal("Medium", created.GetField(MSProject.PjField.pjTaskText1));
                 Assert.Equal("Dana Reyes", created.Assignments.Cast<MSProject.Assignment>().Single().Resource.Name);
                 Assert.Equal(0.5, (double)created.Assignments[1].Units);
                 Assert.Null(Task(session, "Removed fence"));
@@ -78,7 +76,7 @@ namespace Project_and_RenriVio_Synch.Tests
                     ("Update Task Progress", Press("Close")),
                     ("Republish Tasks", Press("No")));
                 session.App.FileSave();
-                Assert.Equal(text2, Task(session, "Replace decking").Text2);
+                Assert.Equal(text2, Task(session, "Replace decking").GetField(MSProject.PjField.pjTaskText2));
                 Assert.Equal(60.0, (double)Task(session, "Replace decking").PercentComplete);
             }
         }
@@ -86,12 +84,12 @@ namespace Project_and_RenriVio_Synch.Tests
         [Fact]
         public void StartOffersANewerInstallerAndDownloadOpensItsAddress()
         {
-            string opened = RecordOpening(ConfigurationManager.AppSettings["InstallerDownloadURL"]);
+            const string download = "http://127.0.0.1:5123/installer/download";
+            string opened = RecordOpening(download);
             using (var session = new AddInSession(data => data["Installer"]["Version"]["Update"] = 1, null, true,
                 ("Download Update", Press("Download"))))
             {
-                System.Threading.Thread.Sleep(500);
-                Assert.Single(File.ReadAllLines(opened));
+                AssertOpened(opened, download);
             }
         }
 

@@ -193,13 +193,13 @@ namespace Microsoft.Office.Interop.MSProject
     }
 
     public enum PjCustomField { }
-    public enum PjFieldType { pjTask, pjResource, pjProject }
-    public enum PjCustomFieldAttribute { pjFieldAttributeNone, pjFieldAttributeValueList }
+    public enum PjFieldType { pjTask }
+    public enum PjCustomFieldAttribute { pjFieldAttributeValueList }
     public enum PjSummaryCalc { pjCalcNone }
     public enum PjValueListItem { pjValueListValue, pjValueListDescription }
     public enum PjCalculation { pjManual, pjAutomatic }
     public enum PjFileFormat { pjMPP }
-    public enum PjUnit { pjMinute, pjHour, pjDay, pjWeek, pjMonthUnit }
+    public enum PjUnit { pjHour, pjDay }
     public enum PjWeekday { pjSunday = 1, pjMonday, pjTuesday, pjWednesday, pjThursday, pjFriday, pjSaturday }
     public enum PjExceptionType { pjDaily = 1 }
     public enum PjResourceTypes { pjResourceTypeWork, pjResourceTypeMaterial, pjResourceTypeCost }

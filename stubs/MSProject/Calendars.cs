@@ -143,7 +143,7 @@ namespace Microsoft.Office.Interop.MSProject
             {
                 throw Application.Invalid();
             }
-            Exception exception = new Exception { Owner = List, Type = Type, From = from, To = to, Name = Application.Given(Name) ? Name.ToString() : "" };
+            Exception exception = new Exception { Owner = List, From = from, To = to, Name = Application.Given(Name) ? Name.ToString() : "" };
             List.Add(exception);
             return exception;
         }
@@ -157,7 +157,6 @@ namespace Microsoft.Office.Interop.MSProject
         internal List<Exception> Owner;
 
         [JsonProperty] public string Name { get; set; } = "";
-        [JsonProperty] public PjExceptionType Type { get; internal set; } = PjExceptionType.pjDaily;
         public dynamic Start => From;
         public dynamic Finish => To;
 

@@ -18,14 +18,10 @@ namespace Microsoft.Office.Core
     public interface IRibbonControl
     {
         string Id { get; }
-        object Context { get; }
-        string Tag { get; }
     }
 
     public interface IRibbonUI
     {
-        void Invalidate();
-        void InvalidateControl(string ControlID);
     }
 
     // The control the host hands to a ribbon callback.
@@ -37,11 +33,9 @@ namespace Microsoft.Office.Core
         }
 
         public string Id { get; }
-        public object Context => null;
-        public string Tag => "";
     }
 
-    public enum MsoDocProperties { msoPropertyTypeNumber = 1, msoPropertyTypeBoolean, msoPropertyTypeDate, msoPropertyTypeString, msoPropertyTypeFloat }
+    public enum MsoDocProperties { msoPropertyTypeDate = 3, msoPropertyTypeString }
 
     public class DocumentProperties : IEnumerable<DocumentProperty>
     {
@@ -52,8 +46,6 @@ namespace Microsoft.Office.Core
             this.list = list;
             list.ForEach(p => p.Owner = list);
         }
-
-        public int Count => list.Count;
 
         public DocumentProperty Add(string Name, bool LinkToContent, MsoDocProperties Type, object Value, object LinkSource = null)
         {
@@ -93,15 +85,11 @@ namespace Microsoft.Office.Core
 
         private object Coerce(object given)
         {
-            switch (Type)
+            if (Type == MsoDocProperties.msoPropertyTypeDate)
             {
-                case MsoDocProperties.msoPropertyTypeNumber: return Convert.ToInt32(given);
-                case MsoDocProperties.msoPropertyTypeBoolean: return Convert.ToBoolean(given);
-                case MsoDocProperties.msoPropertyTypeFloat: return Convert.ToDouble(given);
-                case MsoDocProperties.msoPropertyTypeDate:
-                    return given is DateTime date ? date : DateTime.Parse(given.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
-                default: return Convert.ToString(given) ?? "";
+                return given is DateTime date ? date : DateTime.Parse(given.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
             }
+            return Convert.ToString(given) ?? "";
         }
     }
 }

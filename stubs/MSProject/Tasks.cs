@@ -93,22 +93,7 @@ namespace Microsoft.Office.Interop.MSProject
         }
 
         public string Name { get => G(); set => S(value); } public string Notes { get => G(); set => S(value); }
-        public string Calendar { get => G(); set => S(value); } public string DurationText { get => G(); set => S(value); }
-        public string Text1 { get => G(); set => S(value); } public string Text2 { get => G(); set => S(value); }
-        public string Text3 { get => G(); set => S(value); } public string Text4 { get => G(); set => S(value); }
-        public string Text5 { get => G(); set => S(value); } public string Text6 { get => G(); set => S(value); }
-        public string Text7 { get => G(); set => S(value); } public string Text8 { get => G(); set => S(value); }
-        public string Text9 { get => G(); set => S(value); } public string Text10 { get => G(); set => S(value); }
-        public string Text11 { get => G(); set => S(value); } public string Text12 { get => G(); set => S(value); }
-        public string Text13 { get => G(); set => S(value); } public string Text14 { get => G(); set => S(value); }
-        public string Text15 { get => G(); set => S(value); } public string Text16 { get => G(); set => S(value); }
-        public string Text17 { get => G(); set => S(value); } public string Text18 { get => G(); set => S(value); }
-        public string Text19 { get => G(); set => S(value); } public string Text20 { get => G(); set => S(value); }
-        public string Text21 { get => G(); set => S(value); } public string Text22 { get => G(); set => S(value); }
-        public string Text23 { get => G(); set => S(value); } public string Text24 { get => G(); set => S(value); }
-        public string Text25 { get => G(); set => S(value); } public string Text26 { get => G(); set => S(value); }
-        public string Text27 { get => G(); set => S(value); } public string Text28 { get => G(); set => S(value); }
-        public string Text29 { get => G(); set => S(value); } public string Text30 { get => G(); set => S(value); }
+        public string Calendar { get => G(); set => S(value); }
         public dynamic Active { get => G(); set => S((object)value); } public dynamic Milestone { get => G(); set => S((object)value); }
         public dynamic Number1 { get => G(); set => S((object)value); } public dynamic Number2 { get => G(); set => S((object)value); }
         public dynamic Number3 { get => G(); set => S((object)value); } public dynamic Number4 { get => G(); set => S((object)value); }
@@ -120,8 +105,7 @@ namespace Microsoft.Office.Interop.MSProject
         public dynamic Number15 { get => G(); set => S((object)value); } public dynamic Number16 { get => G(); set => S((object)value); }
         public dynamic Number17 { get => G(); set => S((object)value); } public dynamic Number18 { get => G(); set => S((object)value); }
         public dynamic Number19 { get => G(); set => S((object)value); } public dynamic Number20 { get => G(); set => S((object)value); }
-        public dynamic PercentComplete { get => G(); set => S((object)value); } public dynamic PercentWorkComplete { get => G(); set => S((object)value); }
-        public dynamic PhysicalPercentComplete { get => G(); set => S((object)value); }
+        public dynamic PercentComplete { get => G(); set => S((object)value); }
         public dynamic ActualCost { get => G(); set => S((object)value); } public dynamic ActualOvertimeCost { get => G(); set => S((object)value); }
         public dynamic BaselineBudgetCost { get => G(); set => S((object)value); } public dynamic BaselineCost { get => G(); set => S((object)value); }
         public dynamic BaselineFixedCost { get => G(); set => S((object)value); } public dynamic Baseline1BudgetCost { get => G(); set => S((object)value); }
@@ -461,7 +445,7 @@ namespace Microsoft.Office.Interop.MSProject
                 {
                     value = isWork ? work / working.Count : units;
                 }
-                values.Add(new TimeScaleValue { StartDate = day, EndDate = day.AddDays(1), Value = value });
+                values.Add(new TimeScaleValue { StartDate = day, Value = value });
             }
             return new TimeScaleValues(values);
         }
@@ -482,7 +466,6 @@ namespace Microsoft.Office.Interop.MSProject
     public class TimeScaleValue
     {
         public dynamic StartDate { get; internal set; }
-        public dynamic EndDate { get; internal set; }
         public dynamic Value { get; internal set; }
     }
 }

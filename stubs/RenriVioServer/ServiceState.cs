@@ -138,7 +138,7 @@ namespace RenriVioServer
                 if (group == null) return Reply.Plain(403, Unauthorized);
 
                 if (verb == "GET" && route == "config")
-                    return Reply.Json(new JObject { ["id"] = group["Id"], ["Name"] = group["AccountName"], ["WorkTypes"] = Arr(group, "WorkTypes"), ["Calendars"] = Arr(group, "Calendars") });
+                    return Reply.Json(new JObject { ["id"] = group["Id"], ["WorkTypes"] = Arr(group, "WorkTypes"), ["Calendars"] = Arr(group, "Calendars") });
                 if (verb == "GET" && route == "config/subscription")
                     return Reply.Json(new JObject { ["bTrial"] = _trialGroups.Contains((string)group["Id"]) });
                 if (verb == "POST" && route == "config/process/start")
@@ -148,7 +148,7 @@ namespace RenriVioServer
                 if (verb == "GET" && route == "apps/checkpol")
                     return Reply.Json(false);
                 if (verb == "GET" && p.Length == 3 && route.StartsWith("apps/subs/"))
-                    return Reply.Json(p[2] == ConnectorAppId && group["ConnectorApp"] is JObject app ? new JObject { ["AppId"] = ConnectorAppId, ["AppProperties"] = app } : null);
+                    return Reply.Json(p[2] == ConnectorAppId && group["ConnectorApp"] is JObject app ? new JObject { ["AppProperties"] = app } : null);
                 if (verb == "GET" && route == "tasks/fields")
                     return Reply.Json(Arr(group, "TaskFields"));
                 if (verb == "GET" && route == "resources")
@@ -174,7 +174,7 @@ namespace RenriVioServer
             plans = "DESC".Equals((string)search?["sord"], StringComparison.OrdinalIgnoreCase)
                 ? plans.OrderByDescending(x => (string)x[sortBy], StringComparer.OrdinalIgnoreCase)
                 : plans.OrderBy(x => (string)x[sortBy], StringComparer.OrdinalIgnoreCase);
-            return Reply.Json(new JObject { ["Items"] = new JArray(plans.Take((int?)search?["rows"] ?? int.MaxValue)), ["Total"] = Arr(group, "Plans").Count });
+            return Reply.Json(new JObject { ["Items"] = new JArray(plans.Take((int?)search?["rows"] ?? int.MaxValue)) });
         }
 
         private Reply Plan(JObject group, JObject plan, string verb, string[] p, NameValueCollection query, string body)
@@ -182,7 +182,7 @@ namespace RenriVioServer
             if (plan == null) return Reply.Json(null);
             JArray tasks = Arr(plan, "Tasks");
             if (verb == "GET" && p.Length == 2)
-                return Reply.Json(new JObject { ["id"] = plan["id"], ["Name"] = plan["Name"], ["Archived"] = plan["Archived"] ?? false, ["Fields"] = Obj(plan, "Fields") });
+                return Reply.Json(new JObject { ["Archived"] = plan["Archived"] ?? false });
             if (verb == "GET" && p.Length == 3 && p[2] == "user")
                 return Reply.Json(new JArray(Arr(plan, "SharedWith").Select(u => new JObject { ["upn"] = u })));
             if (verb == "GET" && p.Length == 3 && p[2] == "tasks")
@@ -237,7 +237,7 @@ namespace RenriVioServer
                 return Reply.Json(new JObject { ["Success"] = false, ["Message"] = "Publish error: the plan does not exist or nothing was sent to import." });
             if (Arr(_data, "Processes").Any(x => Same(x["PlanId"], (string)plan["id"]) && (int)x["PercentComplete"] < 100))
                 return Reply.Json(new JObject { ["Success"] = false, ["Message"] = "" });
-            var process = new JObject { ["id"] = Guid.NewGuid().ToString(), ["Name"] = request["Name"], ["GroupId"] = group["Id"], ["PlanId"] = plan["id"], ["PercentComplete"] = 0, ["Message"] = "Publish queued" };
+            var process = new JObject { ["id"] = Guid.NewGuid().ToString(), ["GroupId"] = group["Id"], ["PlanId"] = plan["id"], ["PercentComplete"] = 0, ["Message"] = "Publish queued" };
             Arr(_data, "Processes").Add(process);
             Task.Run(() => RunPublish(group, plan, import, process));
             return Reply.Json(new JObject { ["Success"] = true, ["Message"] = "Publish queued", ["ProcessInfo"] = process });
@@ -299,7 +299,6 @@ namespace RenriVioServer
                 Arr(plan, "Tasks").Add(task);
             }
             task["Name"] = item["Name"];
-            task["Index"] = item["TaskIndex"];
             JObject fields = Obj(task, "Fields");
             Merge(fields, item["TaskFields"]);
             fields["taskUID"] = uid;
@@ -321,7 +320,7 @@ namespace RenriVioServer
         }
 
         /// <summary>
-        /// After all tasks exist: parents, dependencies between the imported tasks, and the plan's summary fields.
+        /// After all tasks exist: parents and dependencies between the imported tasks.
         /// </summary>
         private void Link(JObject plan, JObject import, List<JObject> items)
         {
@@ -343,7 +342,6 @@ namespace RenriVioServer
                         links.Add(new JObject { ["FromId"] = fromId, ["ToId"] = toId, ["Type"] = link["Type"], ["Lag"] = link["Lag"], ["LagUnit"] = link["LagUnit"] });
                 }
             }
-            Merge(Obj(plan, "Fields"), import["PlanSummaryFields"]);
         }
 
         private static void RemoveTask(JObject plan, JObject task)

@@ -87,13 +87,8 @@ namespace Microsoft.Web.WebView2.Core
                         {
                             throw new HttpRequestException("Too many redirects.");
                         }
-                        var args = new CoreWebView2NavigationStartingEventArgs(uri.AbsoluteUri);
                         _view.Text = uri.AbsoluteUri;
-                        _view.OnNavigationStarting(args);
-                        if (args.Cancel)
-                        {
-                            return;
-                        }
+                        _view.OnNavigationStarting(new CoreWebView2NavigationStartingEventArgs(uri.AbsoluteUri));
                         using (var response = await http.GetAsync(uri, cancel))
                         {
                             if ((int)response.StatusCode / 100 != 3 || response.Headers.Location == null)
@@ -123,8 +118,6 @@ namespace Microsoft.Web.WebView2.Core
         }
 
         public string Uri { get; }
-
-        public bool Cancel { get; set; }
     }
 
     public class CoreWebView2CookieManager
@@ -154,10 +147,6 @@ namespace Microsoft.Web.WebView2.Core
         public string Name => _cookie.Name;
 
         public string Value => _cookie.Value;
-
-        public string Domain => _cookie.Domain;
-
-        public string Path => _cookie.Path;
     }
 
     public class CoreWebView2Profile
