@@ -23,6 +23,8 @@ namespace Project_and_RenriVio_Synch
         public Dictionary<string, List<string>> _selectedTasksOnUpdateDict = new Dictionary<string, List<string>>();
         public Dictionary<string, List<string>> _rejectedTaskOnUpdateDict = new Dictionary<string, List<string>>();
         public Dictionary<string, string> _newlyCreatedTasksDict = new Dictionary<string, string>();
+        // One bold font for the rows of new tasks, which are formatted again on every paint.
+        private static readonly System.Drawing.Font _newTaskFont = new System.Drawing.Font(Control.DefaultFont, FontStyle.Bold);
         /// <summary>
         /// These task field names are treated as dates when their mapped values are written to the
         /// project.
@@ -115,7 +117,7 @@ namespace Project_and_RenriVio_Synch
             DataGridViewRow row = this.dataGridView1.Rows[e.RowIndex];
             if (row.Cells[dataGridView1.Columns["MPPTaskOBJ_Hidden"].Index].Value == DBNull.Value)
             {
-                row.DefaultCellStyle.Font = new System.Drawing.Font(Control.DefaultFont, FontStyle.Bold);
+                row.DefaultCellStyle.Font = _newTaskFont;
                 row.Cells[0].ToolTipText = "Accept this new task from RenriVio to get it created in MS Project.";
                 row.Cells[1].ToolTipText = "Reject this new task from RenriVio to ignore it from getting created in MS Project.";
             }
@@ -366,12 +368,12 @@ namespace Project_and_RenriVio_Synch
                                     if (row.Cells[dataGridView1.Columns[fieldName].Index].Value != DBNull.Value)
                                     {
                                         string value = row.Cells[dataGridView1.Columns[fieldName].Index].Value.ToString();
-                                        // Date fields are reformatted to the current UI culture's
+                                        // Date fields are reformatted to the current regional
                                         // short date with the time dropped, so that SetField,
                                         // which takes text, reads them in the user's format.
                                         if (_dateFieldList.Contains(kvp.Value))
                                         {
-                                            string employeeShortDatePattern = CultureInfo.CurrentUICulture.DateTimeFormat.ShortDatePattern;
+                                            string employeeShortDatePattern = CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern;
                                             DateTime parsedDate;
                                             if (DateTime.TryParse(value, out parsedDate))
                                             {
@@ -408,7 +410,7 @@ namespace Project_and_RenriVio_Synch
                             if (dataGridView1.Columns.Contains("RenriVioPlanID_Hidden")
                                 && dataGridView1.Columns.Contains("RenriVioTaskID_Hidden")
                                 && row.Cells[dataGridView1.Columns["RenriVioPlanID_Hidden"].Index].Value != DBNull.Value
-                                && row.Cells[dataGridView1.Columns["RenriVioTaskID_Hidden"].Index].Value != null)
+                                && row.Cells[dataGridView1.Columns["RenriVioTaskID_Hidden"].Index].Value != DBNull.Value)
                             {
                                 string curPlanId = (string)row.Cells[dataGridView1.Columns["RenriVioPlanID_Hidden"].Index].Value;
                                 string curTaskID = (string)row.Cells[dataGridView1.Columns["RenriVioTaskID_Hidden"].Index].Value;
@@ -443,7 +445,7 @@ namespace Project_and_RenriVio_Synch
                         if (dataGridView1.Columns.Contains("RenriVioPlanID_Hidden")
                             && dataGridView1.Columns.Contains("RenriVioTaskID_Hidden")
                             && row.Cells[dataGridView1.Columns["RenriVioPlanID_Hidden"].Index].Value != DBNull.Value
-                            && row.Cells[dataGridView1.Columns["RenriVioTaskID_Hidden"].Index].Value != null)
+                            && row.Cells[dataGridView1.Columns["RenriVioTaskID_Hidden"].Index].Value != DBNull.Value)
                         {
                             string curPlanId = (string)row.Cells[dataGridView1.Columns["RenriVioPlanID_Hidden"].Index].Value;
                             string curTaskID = (string)row.Cells[dataGridView1.Columns["RenriVioTaskID_Hidden"].Index].Value;

@@ -63,7 +63,7 @@ namespace Project_and_RenriVio_Synch
             "BaselineFixedCostAccrual", "Baseline1BudgetCost", "Baseline1Cost", "Baseline1FixedCost", "Baseline1FixedCostAccrual",
             "Baseline2BudgetCost", "Baseline2Cost", "Baseline2FixedCost", "Baseline2FixedCostAccrual", "Baseline3BudgetCost",
             "Baseline3Cost", "Baseline3FixedCost", "Baseline3FixedCostAccrual", "Baseline4BudgetCost", "Baseline4Cost",
-            "Baseline4FixedCost", "Baseline4FixedCostAccrual", "Baseline5BudgetCost", "Baseline5Cost", "Baseline5FixedCost", "Baseline35FixedCostAccrual",
+            "Baseline4FixedCost", "Baseline4FixedCostAccrual", "Baseline5BudgetCost", "Baseline5Cost", "Baseline5FixedCost", "Baseline5FixedCostAccrual",
             "Baseline6BudgetCost", "Baseline6Cost", "Baseline6FixedCost", "Baseline6FixedCostAccrual", "Baseline7BudgetCost",
             "Baseline7Cost", "Baseline7FixedCost", "Baseline7FixedCostAccrual", "Baseline8BudgetCost", "Baseline8Cost", "Baseline8FixedCost", "Baseline8FixedCostAccrual",
             "Baseline9BudgetCost", "Baseline9Cost", "Baseline9FixedCost", "Baseline9FixedCostAccrual", "Baseline10BudgetCost", "Baseline10Cost", "Baseline10FixedCost",
@@ -132,9 +132,9 @@ namespace Project_and_RenriVio_Synch
             {
                 resourceNames = currentRow.Cells[parentColumns["Resource Names"].Index].Value.ToString();
             }
-            // Split always yields at least one entry, so an empty cell gives a list holding one
-            // empty string rather than an empty list.
-            _newResourcesList = resourceNames.Split(',').ToList();
+            // Empty entries are dropped, so an empty cell gives an empty list, as a task with no
+            // assignments does.
+            _newResourcesList = resourceNames.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
 
             if (!isNewTask)
             {
@@ -205,9 +205,8 @@ namespace Project_and_RenriVio_Synch
 
                         if (!isNewTask)
                         {
-                            // Throws if the property value is null, because ToString is called
-                            // directly on the dictionary entry.
-                            oldFieldValue = mppTaskExpandoObj[mappedFields.Value].ToString();
+                            // A null property value reads as empty.
+                            oldFieldValue = mppTaskExpandoObj[mappedFields.Value]?.ToString() ?? "";
                         }
 
                         if (_durationFieldList.Contains(mappedFields.Value))
@@ -229,7 +228,7 @@ namespace Project_and_RenriVio_Synch
                         }
                         else if (_dateFieldList.Contains(mappedFields.Value))
                         {
-                            string dateFormat = System.Globalization.CultureInfo.CurrentUICulture.DateTimeFormat.ShortDatePattern;
+                            string dateFormat = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern;
                             DateTime outOldDateVal = DateTime.MinValue;
                             DateTime outNewDateVal = DateTime.MinValue;
                             // Both sides are reformatted to the same short date pattern so that

@@ -87,10 +87,8 @@ namespace Project_and_RenriVio_Synch
                                                 {
                                                     // Only tasks whose work type matches the first
                                                     // Task-type entry are kept. If GetRenriVioWorkTypes
-                                                    // has no such entry, renriVioWorkTypeModel is null
-                                                    // and this line throws as soon as a task carries a
-                                                    // WorkTypeId.
-                                                    if (task.WorkTypeId != null && task.WorkTypeId.ToString() == renriVioWorkTypeModel.WorkTypeId.ToString())
+                                                    // has no such entry, no task is kept.
+                                                    if (task.WorkTypeId != null && task.WorkTypeId.ToString() == renriVioWorkTypeModel?.WorkTypeId.ToString())
                                                         RenriVioTasks.Add(task);
                                                 }
 
@@ -228,7 +226,7 @@ namespace Project_and_RenriVio_Synch
                                                                     // 2021-03-05 displays as 3/5/2021 under en-US.
                                                                     if (MSProjectFields.DateFieldList.Contains(item.Value) && DateTime.TryParse(stringValue, out dtValue))
                                                                     {
-                                                                        string shortDatePattern = CultureInfo.CurrentUICulture.DateTimeFormat.ShortDatePattern;
+                                                                        string shortDatePattern = CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern;
                                                                         stringValue = dtValue.ToString(shortDatePattern);
                                                                     }
 
@@ -241,11 +239,10 @@ namespace Project_and_RenriVio_Synch
                                                                             Dictionary<string, string> ChoiceJsoBJ = JsonConvert.DeserializeObject<Dictionary<string, string>>(choiceValue);
                                                                             if (ChoiceJsoBJ != null)
                                                                             {
-                                                                                // If no choice key matches, FirstOrDefault returns a
-                                                                                // default pair, so stringValue becomes null. Line
-                                                                                // 208 then throws on Contains.
+                                                                                // If no choice key matches, the value is kept as it
+                                                                                // came.
                                                                                 var item2 = ChoiceJsoBJ.Where(x => x.Key == stringValue).FirstOrDefault();
-                                                                                stringValue = item2.Value;
+                                                                                stringValue = item2.Value ?? stringValue;
                                                                             }
                                                                         }
                                                                     }
@@ -433,6 +430,7 @@ namespace Project_and_RenriVio_Synch
                                                             // tasks by taskUID.
                                                             renriVioCodeObj.SaveTaskUIDToRenriVio(fm._newlyCreatedTasksDict, planid);
                                                         }
+                                                        fm.Dispose();
 
                                                         // This checks the field rather than the form's set,
                                                         // so selections remaining from an earlier run still
@@ -459,6 +457,7 @@ namespace Project_and_RenriVio_Synch
                                                                 {
                                                                     fmRep.Close();
                                                                 }
+                                                                fmRep.Dispose();
                                                             }
                                                         }
                                                     }

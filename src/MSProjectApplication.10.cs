@@ -70,8 +70,10 @@ namespace Project_and_RenriVio_Synch
                                 frmMapResources.button4.Text = "Publish";
                             }
                             // Setting the DialogResult makes button4 close the modal dialog with
-                            // OK, which is the only path that returns true.
+                            // OK, which is the only path that returns true. The dialog is disposed
+                            // once it closes.
                             frmMapResources.button4.DialogResult = System.Windows.Forms.DialogResult.OK;
+                            using (frmMapResources)
                             if (frmMapResources.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                             {
                                 return true;

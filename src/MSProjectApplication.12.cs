@@ -61,9 +61,9 @@ namespace Project_and_RenriVio_Synch
                         // Only the time of day of each shift is used, moved onto the requested
                         // date, so whatever date part the parsed value carries is discarded.
                         var shiftStart = date.Date.Add(startTime.TimeOfDay);
-                        // A finish earlier than the start in time of day is not shifted to the
-                        // next day.
-                        var shiftEnd = date.Date.Add(finishTime.TimeOfDay);
+                        // A finish not later than the start in time of day, such as a shift
+                        // ending at midnight, ends on the next day.
+                        var shiftEnd = date.Date.AddDays(finishTime.TimeOfDay <= startTime.TimeOfDay ? 1 : 0).Add(finishTime.TimeOfDay);
                         // The result spans from the earliest shift start to the latest shift end,
                         // so gaps between shifts are included: shifts 08:00-12:00 and 13:00-17:00
                         // give 08:00-17:00.

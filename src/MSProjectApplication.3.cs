@@ -121,7 +121,7 @@ namespace Project_and_RenriVio_Synch
             //Parsing to get keys
             if (res.Contains("+"))
             {
-                List<string> resultList = res.Split('+').ToList();
+                List<string> resultList = res.Split(new[] { '+' }, 2).ToList();
 
                 selectedPlanInfo_RenriVioKeyID = resultList[0];
                 selectedPlanInfo_RenriVioKeyName = resultList[1];
@@ -407,8 +407,9 @@ namespace Project_and_RenriVio_Synch
             DeleteSavedMPPCustomDocumentProperty("HasMappedResources", Office.MsoDocProperties.msoPropertyTypeString);
 
             // Only string-typed properties whose names start with FILTER_ are removed. FILTER_
-            // properties of any other type are kept.
-            foreach (Office.DocumentProperty documentProperty in (Office.DocumentProperties)_App.ActiveProject.CustomDocumentProperties)
+            // properties of any other type are kept. A copy is walked, since deleting from the
+            // live collection would skip the property after each one deleted.
+            foreach (Office.DocumentProperty documentProperty in ((Office.DocumentProperties)_App.ActiveProject.CustomDocumentProperties).Cast<Office.DocumentProperty>().ToList())
             {
                 if (documentProperty.Name.StartsWith("FILTER_"))
                 {

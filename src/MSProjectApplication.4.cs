@@ -209,11 +209,11 @@ namespace Project_and_RenriVio_Synch
             string configId = string.Empty;
             string name = string.Empty;
 
-            // The selection comes back as "<id>+<name>". A name that itself contains '+' keeps
-            // only the part before its first '+'.
+            // The selection comes back as "<id>+<name>". Only the first '+' splits, so a name
+            // that itself contains '+' is kept whole.
             if (selectedConfig.Contains("+"))
             {
-                var values = selectedConfig.Split('+').ToList();
+                var values = selectedConfig.Split(new[] { '+' }, 2).ToList();
                 configId = values[0];
                 name = values[1];
             }

@@ -73,7 +73,7 @@ namespace Project_and_RenriVio_Synch
             {
                 // Blank rows in a Project task collection come back as null, so they are skipped.
                 // Active is read through its string form.
-                if (t != null && t.Active != null && bool.Parse(t.Active.ToString()) == true && !dict.ContainsKey(t.Guid.ToString()))
+                if (t != null && t.Active != null && bool.Parse(t.Active.ToString()) == true && !dict.ContainsKey(t.Guid.ToString().ToLower()))
                 {
                     // Keys are stored in lower case, so callers must lower-case a GUID before
                     // looking it up.

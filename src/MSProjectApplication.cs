@@ -133,9 +133,9 @@ namespace Project_and_RenriVio_Synch
 
                     if (!string.IsNullOrEmpty(value))
                     {
-                        // The written format is "name: value"; Trim removes the space after the
-                        // colon.
-                        var splited = value.Split(':').ToList();
+                        // The written format is "name: value"; only the first colon splits, so a
+                        // value may hold colons, and Trim removes the space after it.
+                        var splited = value.Split(new[] { ':' }, 2).ToList();
                         if (splited.Count > 1)
                         {
                             return splited[1].Trim();
@@ -407,7 +407,7 @@ namespace Project_and_RenriVio_Synch
             Dictionary<string, string> locations = new Dictionary<string, string>();
             try
             {
-                var webClient = new System.Net.WebClient();
+                using var webClient = new System.Net.WebClient();
 
                 var environments = JsonConvert.DeserializeObject<List<EnvironmentInfo>>(webClient.DownloadString(url));
                 foreach (EnvironmentInfo environment in environments)
@@ -430,18 +430,17 @@ namespace Project_and_RenriVio_Synch
 
                 if (IsDebugMode)
                 {
-                    // Added after the service list, so an entry already named "Localhost" from the
-                    // service would make Add throw; that ArgumentException is not a WebException
-                    // and is not caught here.
-                    locations.Add("Localhost", "https://localhost:44311/");
+                    // Added after the service list, so it replaces an entry already named
+                    // "Localhost" from the service.
+                    locations["Localhost"] = "https://localhost:44311/";
                 }
 
                 return locations;
             }
-            catch (WebException ex)
+            catch (Exception ex)
             {
                 // A null result reaches PromptRenriVioInstance, which then shows an empty list.
-                // Only WebException is caught; a JSON parse failure propagates to the caller.
+                // A failed download and a reply that is not a list of environments both end here.
                 return null;
             }
         }

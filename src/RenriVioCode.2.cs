@@ -30,7 +30,8 @@ namespace Project_and_RenriVio_Synch
                 }
 
                 dynamic obj = JsonConvert.DeserializeObject(result.ToString());
-                if (obj.WorkTypes != null)
+                // An empty reply deserializes to null and gives the empty list.
+                if (obj != null && obj.WorkTypes != null)
                 {
                     foreach (var workType in obj.WorkTypes)
                     {

@@ -37,7 +37,7 @@ namespace Project_and_RenriVio_Synch
                 foreach (var workItem in JsonConvert.DeserializeObject(taskList))
                 {
                     // Items with no work type are skipped; both IDs are compared as strings.
-                    if (workItem.WorkTypeId != null && workItem.WorkTypeId.ToString() == workType.WorkTypeId.ToString())
+                    if (workItem.WorkTypeId != null && workItem.WorkTypeId.ToString() == workType?.WorkTypeId.ToString())
                     {
                         tasks.Add(workItem);
                     }

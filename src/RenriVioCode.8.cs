@@ -31,9 +31,9 @@ namespace Project_and_RenriVio_Synch
             // wording lets it reach JArray.Parse and fail there instead of raising this message.
             string fieldsList = ((dynamic)opClient.ExecuteQuery("tasks/fields", "GET", null, _configID, false, "application/json", false));
             if (fieldsList == "You are unauthorized to access this resource") throw new Exception(fieldsList);
-            // An empty reply yields an empty dictionary rather than an error; a reply of the
-            // literal text "null" is not caught here and goes to JArray.Parse.
-            if (!String.IsNullOrEmpty(fieldsList) && fieldsList != null)
+            // An empty reply or the literal text "null" yields an empty dictionary rather than an
+            // error.
+            if (!String.IsNullOrEmpty(fieldsList) && fieldsList != "null")
             {
                 foreach (JToken result in JArray.Parse(fieldsList))
                 {
@@ -100,9 +100,8 @@ namespace Project_and_RenriVio_Synch
             var opClient = new RenriVioClient(_renriVioInstanceURL, _cookies);
             string ppAppGuid = "298869b2-8622-49fc-9c95-75392ad84fba";
             string groupAppData = ((dynamic)opClient.ExecuteQuery("apps/subs/" + ppAppGuid, "GET", null, _configID, false, "application/json", false));
-            // Only the literal reply "null" counts as not installed, so an empty string or a null
-            // reply both return true.
-            return (groupAppData != "null");
+            // An empty reply counts as not installed, as the literal reply "null" does.
+            return (!String.IsNullOrEmpty(groupAppData) && groupAppData != "null");
         }
         public dynamic GetRenriVioResources()
         {

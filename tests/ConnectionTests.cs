@@ -72,6 +72,7 @@ namespace Project_and_RenriVio_Synch.Tests
                 Assert.Equal(DockPlanId, session.Property("RenriVio Plan ID"));
                 Assert.Null(session.Property("HasMappedResources"));
                 Assert.Null(session.Property("FILTER_Department"));
+                Assert.Null(session.Property("FILTER_Skills"));
                 Assert.All(session.App.ActiveProject.Resources, r => Assert.Equal("", r.Text30));
                 Assert.Equal(new[] { "Rush (Id: 5)", "Normal (Id: 6)" }, ValueList(session));
             }
@@ -133,6 +134,7 @@ namespace Project_and_RenriVio_Synch.Tests
         {
             AddProperty((JArray)project["DocumentProperties"], "HasMappedResources", "true");
             AddProperty((JArray)project["DocumentProperties"], "FILTER_Department", "1");
+            AddProperty((JArray)project["DocumentProperties"], "FILTER_Skills", "2");
             foreach (JObject resource in project["Resources"])
             {
                 resource["Text30"] = "5e0b7c1a-3f2d-4c8e-9a61-0d2f4b6a8c01";

@@ -118,6 +118,7 @@ namespace Project_and_RenriVio_Synch.Tests
                 Add(tasks[3]["Assignments"], "[{Resource: 3, Units: 2}, {Resource: 4, Cost: 350}]");
                 Add(tasks, "[{Name: 'Inspect', OutlineLevel: 2, Active: false}, {Name: 'Clean up', OutlineLevel: 3}]");
                 p["Resources"][1]["Text30"] = Sam;
+                p["Calendars"] = JArray.Parse("[{Name: 'Standard', WeekDays: {Friday: {Working: true, Shifts: ['08:00-12:00', '16:00-00:00']}}}]");
                 Add(p["Resources"], "[{Name: 'Crane', Type: 'pjResourceTypeMaterial', Text30: '" + Crane + "'}, {Name: 'Permit', Type: 'pjResourceTypeCost', Text30: 'permit'}]");
             }))
             {
@@ -129,6 +130,8 @@ namespace Project_and_RenriVio_Synch.Tests
                 Assert.Equal(new[] { "Replace decking>Paint railings 3 -1 d", "Survey pier>Paint railings 1 0 d", "Survey pier>Replace decking 0 2 d" }, Links(session));
                 Assert.Empty(survey["Assignments"]);
                 Assert.Equal(new[] { Sam + " 100 24 0 0", Crane + " 0 0 2 0", "permit 0 0 0 350" }, Assignments(paint));
+                JToken friday = paint["Assignments"][1]["Segments"][0];
+                Assert.Equal("2026-03-20T08:00:00 2026-03-21T00:00:00", $"{friday["Start"]} {friday["Due"]}");
                 Assert.Equal("assoonaspossible  mustfinishon 03/18/2026 17:00:00 startnoearlierthan 03/20/2026 08:00:00",
                     string.Join(" ", new[] { survey, decking, paint }.Select(t => $"{t["Fields"]["constraintType"]} {t["Fields"]["constraintDate"]}")));
                 Assert.Equal("3 24", $"{survey["Fields"]["Duration"]} {survey["Fields"]["Work"]}");

@@ -1,5 +1,8 @@
 using System;
+using System.Drawing;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -78,6 +81,73 @@ namespace Project_and_RenriVio_Synch.Tests
                 session.App.FileSave();
                 Assert.Equal(text2, Task(session, "Replace decking").GetField(MSProject.PjField.pjTaskText2));
                 Assert.Equal(60.0, (double)Task(session, "Replace decking").PercentComplete);
+            }
+        }
+
+        /// <summary>Dates go back in the regional format whatever the display language; a task's guid matches in any case, once.</summary>
+        [Fact]
+        public void UpdateWritesDatesInTheRegionalFormatAndMatchesTaskGuidsInAnyCase()
+        {
+            CultureInfo regional = CultureInfo.CurrentCulture, display = CultureInfo.CurrentUICulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            CultureInfo.CurrentUICulture = new CultureInfo("en-GB");
+            try
+            {
+                using (var session = new AddInSession(editProject: project =>
+                    project["Tasks"][2]["Guid"] = project["Tasks"][3]["Guid"] = "F0E1D2C3-B4A5-4968-8776-655443322102"))
+                {
+                    session.Service.SetTrial(GroupId, true);
+                    session.Click("Update_Synch",
+                        ("Update Tasks", form => Decide(form, null)),
+                        ("Update Task Progress", Press("Close")),
+                        ("Republish Tasks", Press("No")));
+                    Assert.Equal(new DateTime(2026, 3, 20, 17, 0, 0), (DateTime)Task(session, "Replace decking").Finish);
+                    Assert.Equal(0.0, (double)Task(session, "Paint railings").PercentComplete);
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = regional;
+                CultureInfo.CurrentUICulture = display;
+            }
+        }
+
+        /// <summary>A row's details mark the values that change; no resources on either side is no change.</summary>
+        [Fact]
+        public void TaskChangesDetailsMarkOnlyChangedValues()
+        {
+            using (var session = new AddInSession(data => Tasks(data)[1]["Assignments"] = new JArray(), project => project["Tasks"][2]["Assignments"] = new JArray()))
+            {
+                session.Service.SetTrial(GroupId, true);
+                string[] marked = null;
+                session.Click("Update_Synch",
+                    ("Update Tasks", form => form.BeginInvoke(new Action(() =>
+                    {
+                        DataGridView grid = Find<DataGridView>(form).Single();
+                        grid.CurrentCell = grid.Rows[0].Cells["Task Name"];
+                        typeof(DataGridView).GetMethod("OnCellContentDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                            .Invoke(grid, new object[] { new DataGridViewCellEventArgs(grid.CurrentCell.ColumnIndex, 0) });
+                    }))),
+                    ("Task Changes Details", form =>
+                    {
+                        DataGridView grid = Find<DataGridView>(form).Single();
+                        marked = grid.Rows.Cast<DataGridViewRow>().Where(r => r.Cells[1].FormattedValue != null && r.DefaultCellStyle.BackColor == Color.Yellow)
+                            .Select(r => (string)r.Cells[0].Value).ToArray();
+                        form.Close();
+                    }),
+                    ("Update Tasks", form => form.Close()));
+                Assert.Equal(new[] { "Finish", "PercentComplete", "Text1" }, marked);
+            }
+        }
+
+        [Fact]
+        public void UpdateWithoutATaskWorkTypeHasNothingToBringBack()
+        {
+            using (var session = new AddInSession(data => data["Groups"][0]["WorkTypes"][0].Remove()))
+            {
+                session.Service.SetTrial(GroupId, true);
+                session.Click("Update_Synch", ("Update Tasks", Press("OK")));
+                Assert.Contains("no tasks to be updated", session.Messages[0]);
             }
         }
 

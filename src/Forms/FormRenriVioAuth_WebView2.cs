@@ -132,7 +132,7 @@ namespace Project_and_RenriVio_Synch.Forms
 
         /// <summary>
         /// Returns null when the browser is not ready or no cookies match the address; otherwise a
-        /// container holding name=value pairs for that address.
+        /// container holding those cookies with the domain, path and flags the service set.
         /// </summary>
         private async Task<System.Net.CookieContainer> GetUriCookieContainerWebView2(string uri)
         {
@@ -145,22 +145,18 @@ namespace Project_and_RenriVio_Synch.Forms
 
             System.Collections.Generic.List<CoreWebView2Cookie> cookies = await RenriVioSignInWebView.CoreWebView2.CookieManager.GetCookiesAsync(uri);
 
-            var cookiesInString = new List<string>();
+            var cookiesToCopy = new List<Cookie>();
 
             foreach (var coreCookieToCopy in cookies)
             {
-                cookiesInString.Add(coreCookieToCopy.Name + "=" + coreCookieToCopy.Value);
+                cookiesToCopy.Add(coreCookieToCopy.ToSystemNetCookie());
             }
 
-            if (cookiesInString.Count > 0)
+            if (cookiesToCopy.Count > 0)
             {
-                var address = new Uri(uri);
-                // CookieContainer.SetCookies splits its header argument on commas, so joining with
-                // ", " adds each cookie separately.
-                string cookieString = String.Join(", ", cookiesInString);
-
+                // Each cookie is copied whole, so later requests to any path of the service carry it.
                 cookiesContainer = new CookieContainer();
-                cookiesContainer.SetCookies(address, cookieString);
+                cookiesToCopy.ForEach(cookiesContainer.Add);
             }
 
             return cookiesContainer;

@@ -58,7 +58,15 @@ namespace Microsoft.Office.Core
             return property;
         }
 
-        public IEnumerator<DocumentProperty> GetEnumerator() => list.ToList().GetEnumerator();
+        // Live, as Office's collection: deleting the current property moves the next one into its place.
+        public IEnumerator<DocumentProperty> GetEnumerator()
+        {
+            for (int i = 0; i < list.Count; i++)
+            {
+                yield return list[i];
+            }
+        }
+
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 

@@ -94,6 +94,21 @@ namespace Microsoft.Office.Interop.MSProject
 
         public string Name { get => G(); set => S(value); } public string Notes { get => G(); set => S(value); }
         public string Calendar { get => G(); set => S(value); }
+        public string Text1 { get => G(); set => S(value); } public string Text2 { get => G(); set => S(value); }
+        public string Text3 { get => G(); set => S(value); } public string Text4 { get => G(); set => S(value); }
+        public string Text5 { get => G(); set => S(value); } public string Text6 { get => G(); set => S(value); }
+        public string Text7 { get => G(); set => S(value); } public string Text8 { get => G(); set => S(value); }
+        public string Text9 { get => G(); set => S(value); } public string Text10 { get => G(); set => S(value); }
+        public string Text11 { get => G(); set => S(value); } public string Text12 { get => G(); set => S(value); }
+        public string Text13 { get => G(); set => S(value); } public string Text14 { get => G(); set => S(value); }
+        public string Text15 { get => G(); set => S(value); } public string Text16 { get => G(); set => S(value); }
+        public string Text17 { get => G(); set => S(value); } public string Text18 { get => G(); set => S(value); }
+        public string Text19 { get => G(); set => S(value); } public string Text20 { get => G(); set => S(value); }
+        public string Text21 { get => G(); set => S(value); } public string Text22 { get => G(); set => S(value); }
+        public string Text23 { get => G(); set => S(value); } public string Text24 { get => G(); set => S(value); }
+        public string Text25 { get => G(); set => S(value); } public string Text26 { get => G(); set => S(value); }
+        public string Text27 { get => G(); set => S(value); } public string Text28 { get => G(); set => S(value); }
+        public string Text29 { get => G(); set => S(value); } public string Text30 { get => G(); set => S(value); }
         public dynamic Active { get => G(); set => S((object)value); } public dynamic Milestone { get => G(); set => S((object)value); }
         public dynamic Number1 { get => G(); set => S((object)value); } public dynamic Number2 { get => G(); set => S((object)value); }
         public dynamic Number3 { get => G(); set => S((object)value); } public dynamic Number4 { get => G(); set => S((object)value); }

@@ -153,14 +153,14 @@ namespace RenriVioServer
             {
                 case "account/signinaddin":
                     string[] signIn = _state.BeginSignIn();
-                    return Reply.Redirect(BaseUrl + "Home/SignInAddIn?code=" + signIn[1], SessionCookie + "=" + signIn[0] + "; path=/; HttpOnly");
+                    return Reply.Redirect(BaseUrl + "home/signinaddin?code=" + signIn[1], SessionCookie + "=" + signIn[0] + "; path=/; HttpOnly");
                 case "home/signinaddin":
                     string code = request.QueryString["code"];
                     if (code == null)
                     {
                         return Reply.Html("Signed in to RenriVio. You can close this window.");
                     }
-                    return _state.CompleteSignIn(code) ? Reply.Redirect(BaseUrl + "Home/SignInAddIn", null) : Reply.Plain(400, "Unknown sign-in code");
+                    return _state.CompleteSignIn(code) ? Reply.Redirect(BaseUrl + "home/signinaddin", null) : Reply.Plain(400, "Unknown sign-in code");
                 case "api/globalitems/environments":
                     return Reply.Json(new JArray(new JObject { ["Name"] = "Local", ["Url"] = BaseUrl }));
                 case "installer/version":

@@ -315,7 +315,8 @@ namespace RenriVioServer
                     ["Units"] = Math.Round(((double?)a.Value["MppUnit"] ?? 0) * 100, 2),
                     ["Work"] = a.Value["MppWork"],
                     ["Quantity"] = a.Value["MPPQuantity"],
-                    ["Cost"] = a.Value["MPPCost"]
+                    ["Cost"] = a.Value["MPPCost"],
+                    ["Segments"] = a.Value["Segments"]
                 }));
         }
 

@@ -147,6 +147,9 @@ namespace Microsoft.Web.WebView2.Core
         public string Name => _cookie.Name;
 
         public string Value => _cookie.Value;
+
+        // A copy that keeps the domain, path and flags the server set.
+        public Cookie ToSystemNetCookie() => new Cookie(_cookie.Name, _cookie.Value, _cookie.Path, _cookie.Domain) { Secure = _cookie.Secure, HttpOnly = _cookie.HttpOnly };
     }
 
     public class CoreWebView2Profile
