@@ -101,6 +101,7 @@ namespace Project_and_RenriVio_Synch.Tests
                         ("Update Tasks", form => Decide(form, null)),
                         ("Update Task Progress", Press("Close")),
                         ("Republish Tasks", Press("No")));
+                    session.App.FileSave();
                     Assert.Equal(new DateTime(2026, 3, 20, 17, 0, 0), (DateTime)Task(session, "Replace decking").Finish);
                     Assert.Equal(0.0, (double)Task(session, "Paint railings").PercentComplete);
                 }
