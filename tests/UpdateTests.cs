@@ -132,6 +132,7 @@ namespace Project_and_RenriVio_Synch.Tests
                     ("Task Changes Details", form =>
                     {
                         DataGridView grid = Find<DataGridView>(form).Single();
+                        // Reading a formatted value raises the dialog's CellFormatting, which marks the rows.
                         marked = grid.Rows.Cast<DataGridViewRow>().Where(r => r.Cells[1].FormattedValue != null && r.DefaultCellStyle.BackColor == Color.Yellow)
                             .Select(r => (string)r.Cells[0].Value).ToArray();
                         form.Close();
