@@ -44,7 +44,7 @@ namespace Project_and_RenriVio_Synch
             {
                 comboBox1.Items.Add(field.Value);
                 _fieldNames.Add(field.Key);
-                string saved = MSProjectApplication.GetSavedMPPCustomDocumentPropertyValue_2("FILTER_" + field.Key);
+                string saved = MSProjectApplication.GetSavedMPPCustomDocumentPropertyValue("FILTER_" + field.Key);
                 if (string.IsNullOrEmpty(_savedFilterField) && !string.IsNullOrEmpty(saved))
                 {
                     _savedFilterField = field.Key;
@@ -195,16 +195,16 @@ namespace Project_and_RenriVio_Synch
             }
             if (_savedFilterField != string.Empty && (_savedFilterField != _filterField || _filterText == string.Empty))
             {
-                MSProjectApplication.DeleteSavedMPPCustomDocumentProperty_2("FILTER_" + _savedFilterField);
+                MSProjectApplication.DeleteSavedMPPCustomDocumentProperty("FILTER_" + _savedFilterField);
             }
             if (_filterText != string.Empty)
             {
-                MSProjectApplication.SaveToMPPCustomDocumentProperties_2("FILTER_" + _filterField, _filterText);
+                MSProjectApplication.SaveToMPPCustomDocumentProperties("FILTER_" + _filterField, _filterText);
             }
-            MSProjectApplication.SaveToMPPCustomDocumentProperties_2("HasMappedResources", "true");
+            MSProjectApplication.SaveToMPPCustomDocumentProperties("HasMappedResources", "true");
             if (checkBox1.Checked)
             {
-                MSProjectApplication.SaveToMPPCustomDocumentProperties_2("Show Map Resources", "false");
+                MSProjectApplication.SaveToMPPCustomDocumentProperties("Show Map Resources", "false");
             }
         }
 

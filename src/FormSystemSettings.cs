@@ -8,19 +8,19 @@ namespace Project_and_RenriVio_Synch
         public FormSystemSettings()
         {
             InitializeComponent();
-            string showMapResources = MSProjectApplication.GetSavedMPPCustomDocumentPropertyValue_2("Show Map Resources");
+            string showMapResources = MSProjectApplication.GetSavedMPPCustomDocumentPropertyValue("Show Map Resources");
             checkBox1.Checked = showMapResources == "true" || string.IsNullOrEmpty(showMapResources);
-            checkBox2.Checked = string.Equals(MSProjectApplication.GetSavedMPPCustomDocumentPropertyValue_2("No Calendar Import on Publish"), "true", StringComparison.OrdinalIgnoreCase);
-            checkBox3.Checked = string.Equals(MSProjectApplication.GetSavedMPPCustomDocumentPropertyValue_2("No Calendar Import on Update"), "true", StringComparison.OrdinalIgnoreCase);
-            checkBox4.Checked = MSProjectApplication.GetSavedMPPCustomDocumentPropertyValue_2("Synch Cost Tables") == "true";
+            checkBox2.Checked = string.Equals(MSProjectApplication.GetSavedMPPCustomDocumentPropertyValue("No Calendar Import on Publish"), "true", StringComparison.OrdinalIgnoreCase);
+            checkBox3.Checked = string.Equals(MSProjectApplication.GetSavedMPPCustomDocumentPropertyValue("No Calendar Import on Update"), "true", StringComparison.OrdinalIgnoreCase);
+            checkBox4.Checked = MSProjectApplication.GetSavedMPPCustomDocumentPropertyValue("Synch Cost Tables") == "true";
         }
 
         private void button1_Click(object sender, EventArgs e)
         {
-            MSProjectApplication.SaveToMPPCustomDocumentProperties_2("Show Map Resources", checkBox1.Checked ? "true" : "false");
-            MSProjectApplication.SaveToMPPCustomDocumentProperties_2("No Calendar Import on Publish", checkBox2.Checked ? "true" : "false");
-            MSProjectApplication.SaveToMPPCustomDocumentProperties_2("No Calendar Import on Update", checkBox3.Checked ? "true" : "false");
-            MSProjectApplication.SaveToMPPCustomDocumentProperties_2("Synch Cost Tables", checkBox4.Checked ? "true" : "false");
+            MSProjectApplication.SaveToMPPCustomDocumentProperties("Show Map Resources", checkBox1.Checked ? "true" : "false");
+            MSProjectApplication.SaveToMPPCustomDocumentProperties("No Calendar Import on Publish", checkBox2.Checked ? "true" : "false");
+            MSProjectApplication.SaveToMPPCustomDocumentProperties("No Calendar Import on Update", checkBox3.Checked ? "true" : "false");
+            MSProjectApplication.SaveToMPPCustomDocumentProperties("Synch Cost Tables", checkBox4.Checked ? "true" : "false");
             this.Close();
         }
 

@@ -21,7 +21,7 @@ namespace Project_and_RenriVio_Synch
     public class FormUpdateTasks : Form
     {
         public Dictionary<string, List<string>> _selectedTasksOnUpdateDict = new Dictionary<string, List<string>>();
-        public Dictionary<string, List<string>> _rejectedTaskOnUpdateDict = new Dictionary<string, List<string>>();
+        public Dictionary<string, List<string>> _rejectedTasksOnUpdateDict = new Dictionary<string, List<string>>();
         public Dictionary<string, string> _newlyCreatedTasksDict = new Dictionary<string, string>();
         // One bold font for the rows of new tasks, which are formatted again on every paint.
         private static readonly System.Drawing.Font _newTaskFont = new System.Drawing.Font(Control.DefaultFont, FontStyle.Bold);
@@ -64,7 +64,7 @@ namespace Project_and_RenriVio_Synch
             }
             if (rejTasksRemain.Count() > 0)
             {
-                _rejectedTaskOnUpdateDict = rejTasksRemain;
+                _rejectedTasksOnUpdateDict = rejTasksRemain;
             }
             this.dataGridView1.CellFormatting += new DataGridViewCellFormattingEventHandler(dataGridView1_CellFormatting);
         }
@@ -451,13 +451,13 @@ namespace Project_and_RenriVio_Synch
                             string curTaskID = (string)row.Cells[dataGridView1.Columns["RenriVioTaskID_Hidden"].Index].Value;
                             if (!string.IsNullOrEmpty(curPlanId) && !string.IsNullOrEmpty(curTaskID))
                             {
-                                if (!_rejectedTaskOnUpdateDict.ContainsKey(curPlanId))
+                                if (!_rejectedTasksOnUpdateDict.ContainsKey(curPlanId))
                                 {
-                                    _rejectedTaskOnUpdateDict.Add(curPlanId, new List<string>() { curTaskID });
+                                    _rejectedTasksOnUpdateDict.Add(curPlanId, new List<string>() { curTaskID });
                                 }
                                 else
                                 {
-                                    _rejectedTaskOnUpdateDict[curPlanId].Add(curTaskID);
+                                    _rejectedTasksOnUpdateDict[curPlanId].Add(curTaskID);
                                 }
                             }
                         }

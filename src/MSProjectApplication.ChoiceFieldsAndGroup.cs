@@ -236,7 +236,7 @@ namespace Project_and_RenriVio_Synch
 
             SaveToMPPCustomDocumentProperties("RenriVio Config ID", configId, Microsoft.Office.Core.MsoDocProperties.msoPropertyTypeString, false);
             SaveToMPPCustomDocumentProperties("RenriVio Group Name", name, Microsoft.Office.Core.MsoDocProperties.msoPropertyTypeString, false);
-            _configID_2 = configId;
+            _sharedConfigID = configId;
 
             this._configID = configId;
 

@@ -9,17 +9,17 @@ namespace Project_and_RenriVio_Synch
         {
         }
 
-        public static string GetSavedMPPCustomDocumentPropertyValue_2(string propertyName)
+        public static string GetSavedMPPCustomDocumentPropertyValue(string propertyName)
         {
             return new MSProjectApplication(true).GetSavedMPPCustomDocumentPropertyValue(propertyName, MsoDocProperties.msoPropertyTypeString);
         }
 
-        public static void SaveToMPPCustomDocumentProperties_2(string propertyName, string value)
+        public static void SaveToMPPCustomDocumentProperties(string propertyName, string value)
         {
             new MSProjectApplication(true).SaveToMPPCustomDocumentProperties(propertyName, value, MsoDocProperties.msoPropertyTypeString);
         }
 
-        public static void DeleteSavedMPPCustomDocumentProperty_2(string propertyName)
+        public static void DeleteSavedMPPCustomDocumentProperty(string propertyName)
         {
             new MSProjectApplication(true).DeleteSavedMPPCustomDocumentProperty(propertyName, MsoDocProperties.msoPropertyTypeString);
         }

@@ -93,12 +93,12 @@ namespace Project_and_RenriVio_Synch
                         var mppConfigId = GetSavedMPPCustomDocumentPropertyValue("RenriVio Config ID", Microsoft.Office.Core.MsoDocProperties.msoPropertyTypeString);
 
                         // Verify if the plan is really there when opened
-                        if (!string.IsNullOrEmpty(projectGuid) && !string.IsNullOrEmpty(mppConfigId) && !string.IsNullOrEmpty(_renriVioInstanceURL_2))
+                        if (!string.IsNullOrEmpty(projectGuid) && !string.IsNullOrEmpty(mppConfigId) && !string.IsNullOrEmpty(_sharedRenriVioInstanceURL))
                         {
                             var appid = "00000000-0000-0000-0000-000000000001"; // Hard code on plan grid
                             // The URL is built from stored values and the optional appType, so a
                             // file with no config ID or no instance URL silently opens nothing.
-                            Process.Start($"{_renriVioInstanceURL_2}?PlanId={projectGuid}&AppId={appid}&ConfigId={mppConfigId}&GridApp={appType}");
+                            Process.Start($"{_sharedRenriVioInstanceURL}?PlanId={projectGuid}&AppId={appid}&ConfigId={mppConfigId}&GridApp={appType}");
                         }
                     }
                 }

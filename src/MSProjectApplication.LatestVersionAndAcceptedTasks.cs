@@ -35,9 +35,9 @@ namespace Project_and_RenriVio_Synch
         {
             // Runs only with a service address, config ID, cookies and at least one pending
             // project; otherwise the pending list is left untouched.
-            if (!string.IsNullOrEmpty(_renriVioInstanceURL_2) && !string.IsNullOrEmpty(_configID_2) && _cookies_2 != null && _selectedTasksOnUpdateDict.Count() > 0)
+            if (!string.IsNullOrEmpty(_sharedRenriVioInstanceURL) && !string.IsNullOrEmpty(_sharedConfigID) && _sharedCookies != null && _selectedTasksOnUpdateDict.Count() > 0)
             {
-                RenriVioCode renriVioCode = new RenriVioCode(_renriVioInstanceURL_2, _cookies_2, _configID_2);
+                RenriVioCode renriVioCode = new RenriVioCode(_sharedRenriVioInstanceURL, _sharedCookies, _sharedConfigID);
                 List<string> removeKeys = new List<string>();
                 foreach (KeyValuePair<string, List<string>> item in _selectedTasksOnUpdateDict)
                 {

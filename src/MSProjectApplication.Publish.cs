@@ -22,7 +22,7 @@ namespace Project_and_RenriVio_Synch
         /// isRepublishOnUpdate is true, the prompt offering to send updates back instead of
         /// publishing is skipped.
         /// </summary>
-        public void PublishTaskOnClick_2(System.Net.CookieContainer c, bool isRepublishOnUpdate = false)
+        public void PublishTaskOnClick(System.Net.CookieContainer c, bool isRepublishOnUpdate = false)
         {
             Dictionary<string, string> valueDictionary = null;
 

@@ -26,14 +26,14 @@ namespace Project_and_RenriVio_Synch
         public static void SetRejectedStatusOnSelectedTasks()
         {
            
-            // Nothing runs until the second instance URL, config ID and cookies are all set and
+            // Nothing runs until the shared instance URL, config ID and cookies are all set and
             // there is at least one pending rejection.
-            if (!string.IsNullOrEmpty(_renriVioInstanceURL_2) &&
-                !string.IsNullOrEmpty(_configID_2) &&
-                _cookies_2 != null &&
+            if (!string.IsNullOrEmpty(_sharedRenriVioInstanceURL) &&
+                !string.IsNullOrEmpty(_sharedConfigID) &&
+                _sharedCookies != null &&
                 _rejectedTasksOnUpdateDict.Count() > 0)
             {
-                RenriVioCode renriVioCode = new RenriVioCode(_renriVioInstanceURL_2, _cookies_2, _configID_2);
+                RenriVioCode renriVioCode = new RenriVioCode(_sharedRenriVioInstanceURL, _sharedCookies, _sharedConfigID);
 
                 List<string> latestIDs = new List<string>();
 
@@ -341,12 +341,12 @@ namespace Project_and_RenriVio_Synch
                     {
                         PromptExistingPlanOnly(cookiesRes);
 
-                        string savedPlanID_2 = GetSavedMPPCustomDocumentPropertyValue("RenriVio Plan ID",
+                        string connectedPlanID = GetSavedMPPCustomDocumentPropertyValue("RenriVio Plan ID",
                                                 Office.MsoDocProperties.msoPropertyTypeString);
-                        string savedPlanName_2 = GetSavedMPPCustomDocumentPropertyValue("RenriVio Plan Name",
+                        string connectedPlanName = GetSavedMPPCustomDocumentPropertyValue("RenriVio Plan Name",
                             Office.MsoDocProperties.msoPropertyTypeString);
 
-                        if (!string.IsNullOrEmpty(savedPlanID_2) && !string.IsNullOrEmpty(savedPlanName_2))
+                        if (!string.IsNullOrEmpty(connectedPlanID) && !string.IsNullOrEmpty(connectedPlanName))
                         {
                             RenriVioCode renriVioCode = new RenriVioCode(_renriVioInstanceURL, cookiesRes, GetSavedMPPCustomDocumentPropertyValue("RenriVio Config ID",
                                 Office.MsoDocProperties.msoPropertyTypeString));
@@ -355,23 +355,23 @@ namespace Project_and_RenriVio_Synch
 
                             // Only the first work type with ListType.Task is used for the task
                             // check and for the deletion.
-                            var doesPlanHasTasks = renriVioCode.DoesPlanHasTasks(savedPlanID_2, 
+                            var doesPlanHasTasks = renriVioCode.DoesPlanHasTasks(connectedPlanID, 
                                 workTypes.FirstOrDefault(x => x.ListType == ListType.Task));
 
                             if (doesPlanHasTasks)
                             {
-                                var dialogRes = MessageBox.Show($"There are tasks in {savedPlanName_2}. Would you like to remove the tasks from this plan?",
+                                var dialogRes = MessageBox.Show($"There are tasks in {connectedPlanName}. Would you like to remove the tasks from this plan?",
                                         "Delete Existing Tasks in RenriVio",
                                         MessageBoxButtons.YesNo);
 
                                 if (dialogRes == DialogResult.Yes)
                                 {
                                     // Delete all tasks from the plan
-                                    renriVioCode.DeleteCurrentPlanTasks(savedPlanID_2, workTypes.FirstOrDefault(x => x.ListType == ListType.Task));
+                                    renriVioCode.DeleteCurrentPlanTasks(connectedPlanID, workTypes.FirstOrDefault(x => x.ListType == ListType.Task));
                                 }
                             }
 
-                            MessageBox.Show($"{savedPlanName_2} plan has been connected to this project.", "RenriVio Connection");
+                            MessageBox.Show($"{connectedPlanName} plan has been connected to this project.", "RenriVio Connection");
                         }
                     }
                     else if (!CheckIfPlanIsValid(cookiesRes))

@@ -418,9 +418,9 @@ namespace Project_and_RenriVio_Synch
                                                             _selectedTasksOnUpdateDict = fm._selectedTasksOnUpdateDict;
                                                         }
 
-                                                        if (fm._rejectedTaskOnUpdateDict.Count() > 0)
+                                                        if (fm._rejectedTasksOnUpdateDict.Count() > 0)
                                                         {
-                                                            _rejectedTasksOnUpdateDict = fm._rejectedTaskOnUpdateDict;
+                                                            _rejectedTasksOnUpdateDict = fm._rejectedTasksOnUpdateDict;
                                                         }
 
                                                         if (fm._newlyCreatedTasksDict.Count() > 0)
@@ -451,7 +451,7 @@ namespace Project_and_RenriVio_Synch
                                                                 DialogResult dialogResult = fmRep.ShowDialog();
                                                                 if (dialogResult == DialogResult.Yes)
                                                                 {
-                                                                    PublishTaskOnClick_2(CookieContainer, true);
+                                                                    PublishTaskOnClick(CookieContainer, true);
                                                                 }
                                                                 else
                                                                 {

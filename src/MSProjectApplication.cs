@@ -27,12 +27,12 @@ namespace Project_and_RenriVio_Synch
         private int _maxTaskProcess = 50;
 
         public readonly string _renriVioInstanceURL = "";
-        private static string _renriVioInstanceURL_2;
+        private static string _sharedRenriVioInstanceURL;
 
         public string _configID = "";
-        private static string _configID_2;
+        private static string _sharedConfigID;
 
-        public static CookieContainer _cookies_2;
+        public static CookieContainer _sharedCookies;
 
         public MSProjectApplication()
         {
@@ -41,11 +41,11 @@ namespace Project_and_RenriVio_Synch
             // Runs during construction and may show a modal selection dialog when the file has no
             // saved instance URL. An empty string means the user made no selection.
             _renriVioInstanceURL = GetSelectedInstanceURL(locations);
-            _renriVioInstanceURL_2 = _renriVioInstanceURL;
+            _sharedRenriVioInstanceURL = _renriVioInstanceURL;
 
             //GetSavedMPPCustomDocumentPropertyValues READ BACK ON STARTUP
-            _configID_2 = GetSavedMPPCustomDocumentPropertyValue("RenriVio Config ID", MsoDocProperties.msoPropertyTypeString);
-            _configID = _configID_2;
+            _sharedConfigID = GetSavedMPPCustomDocumentPropertyValue("RenriVio Config ID", MsoDocProperties.msoPropertyTypeString);
+            _configID = _sharedConfigID;
 
         }
 
@@ -69,7 +69,7 @@ namespace Project_and_RenriVio_Synch
             return false;
         }
 
-        private static bool IsFormOpen_2(string formName)
+        private static bool IsFormOpenShared(string formName)
         {
             foreach (Form OpenForm in System.Windows.Forms.Application.OpenForms)
             {
@@ -466,7 +466,7 @@ namespace Project_and_RenriVio_Synch
                 {
                     // Avoids stacking a second update dialog when one is already shown; the open
                     // one is restored and brought forward.
-                    if (IsFormOpen_2("Download Update")) { return; }
+                    if (IsFormOpenShared("Download Update")) { return; }
 
                     FormDownloadUpdatePrompt _newVersionPrompt = new FormDownloadUpdatePrompt(url, newVersion, formattedVersion);
                     _newVersionPrompt.ShowDialog();

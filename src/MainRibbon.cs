@@ -96,7 +96,7 @@ namespace Project_and_RenriVio_Synch
                         if (!isValidSession)
                             _cookies = null;
                         else
-                            MSProjectApplication._cookies_2 = _cookies;
+                            MSProjectApplication._sharedCookies = _cookies;
                     }
                     // Connect always forces authentication, while other actions silently connect
                     // only when there is no session or no configuration ID.
@@ -109,7 +109,7 @@ namespace Project_and_RenriVio_Synch
                         if (cookie != null)
                         {
                             _cookies = cookie;
-                            MSProjectApplication._cookies_2 = _cookies;
+                            MSProjectApplication._sharedCookies = _cookies;
                         }
                         else
                         {
@@ -120,7 +120,7 @@ namespace Project_and_RenriVio_Synch
                     // above failed, the action is skipped after the failure message.
                     if (control.Id == "Publish_Synch" && _cookies != null && !string.IsNullOrEmpty(msApp._configID))
                     {
-                        msApp.PublishTaskOnClick_2(_cookies, false);
+                        msApp.PublishTaskOnClick(_cookies, false);
                     }
                     if (control.Id == "Update_Synch" && _cookies != null && !string.IsNullOrEmpty(msApp._configID))
                     {
