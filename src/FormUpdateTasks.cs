@@ -6,8 +6,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Microsoft.Office.Interop.MSProject;
-using System.Data;
-using System.Linq;
 using Newtonsoft.Json;
 using RestSharp;
 using Newtonsoft.Json.Linq;
@@ -152,7 +150,7 @@ namespace Project_and_RenriVio_Synch
         /// is already open, in which case that form is brought forward instead. New tasks pass a
         /// null project task.
         /// </summary>
-        private void dataGridView1_CellDoubleClick(object sender, System.Windows.Forms.DataGridViewCellEventArgs e)
+        private void dataGridView1_CellContentDoubleClick(object sender, System.Windows.Forms.DataGridViewCellEventArgs e)
         {
             if (e.ColumnIndex != 0 && e.ColumnIndex != 1)
             {
@@ -197,12 +195,12 @@ namespace Project_and_RenriVio_Synch
         
         private List<Assignment> GetMPPTaskAssignments(Microsoft.Office.Interop.MSProject.Task task)
         {
-            List<Assignment> lstResource = new List<Assignment>();
-        	foreach(Assignment res in task.Assignments)
+            List<Assignment> lstAssignment = new List<Assignment>();
+        	foreach(Assignment assignment in task.Assignments)
         	{
-        		lstResource.Add(res);
+        		lstAssignment.Add(assignment);
         	}
-        	return lstResource;
+        	return lstAssignment;
         }
 
         /// <summary>
@@ -307,7 +305,7 @@ namespace Project_and_RenriVio_Synch
                                     {
                                         if (Double.TryParse(unitsVal, out unitVal))
                                         {
-                                            unitVal = unitVal/(double)100;
+                                            unitVal = unitVal / 100;
                                         }
                                     }
                                     // Project resources are matched to RenriVio users through
@@ -373,11 +371,11 @@ namespace Project_and_RenriVio_Synch
                                         // which takes text, reads them in the user's format.
                                         if (_dateFieldList.Contains(kvp.Value))
                                         {
-                                            string employeeShortDatePattern = CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern;
+                                            string shortDatePattern = CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern;
                                             DateTime parsedDate;
                                             if (DateTime.TryParse(value, out parsedDate))
                                             {
-                                                value = parsedDate.Date.ToString(employeeShortDatePattern);
+                                                value = parsedDate.Date.ToString(shortDatePattern);
                                             }
                                         }
                                         // Percent complete is held back and written after every
@@ -479,7 +477,7 @@ namespace Project_and_RenriVio_Synch
                 // short of Maximum.
                 progressForm.progressBar1.Value += (progressForm.progressBar1.Maximum - progressForm.progressBar1.Value);
                 progressForm.progressBar1.Refresh();
-                progressForm.label1.Font = new System.Drawing.Font("Arial", 9.0F); ;
+                progressForm.label1.Font = new System.Drawing.Font("Arial", 9.0F);
                 progressForm.label1.Text = "Your tasks selection have been updated.\nTo commit these changes please save your project.";
                 progressForm.Refresh();
                 progressForm.Hide();
@@ -545,7 +543,7 @@ namespace Project_and_RenriVio_Synch
             this.dataGridView1.Size = new System.Drawing.Size(653, 364);
             this.dataGridView1.TabIndex = 1;
             this.dataGridView1.CellContentClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.dataGridView1_CellContentClick);
-            this.dataGridView1.CellContentDoubleClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.dataGridView1_CellDoubleClick);
+            this.dataGridView1.CellContentDoubleClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.dataGridView1_CellContentDoubleClick);
             // 
             // button1
             // 

@@ -18,7 +18,7 @@ namespace Project_and_RenriVio_Synch
         private List<string> _oldResourcesList = new List<string>();
         private List<string> _newResourcesList = new List<string>();
 
-        List<string> _durationFieldList = new List<string>()
+        List<string> _workFieldList = new List<string>()
         {
             "ActualWork", "ActualOvertimeWork", "Work", "BaselineBudgetWork", "Baseline1BudgetWork",
             "Baseline2BudgetWork", "Baseline3BudgetWork", "Baseline4BudgetWork", "Baseline5BudgetWork", "Baseline6BudgetWork",
@@ -209,7 +209,7 @@ namespace Project_and_RenriVio_Synch
                             oldFieldValue = mppTaskExpandoObj[mappedFields.Value]?.ToString() ?? "";
                         }
 
-                        if (_durationFieldList.Contains(mappedFields.Value))
+                        if (_workFieldList.Contains(mappedFields.Value))
                         {
                             double parsedOldFieldValue = 0;
                             double.TryParse(oldFieldValue, out parsedOldFieldValue);
@@ -315,26 +315,26 @@ namespace Project_and_RenriVio_Synch
                         }
                         else
                         {
-                            bool matchIsFound = false;
+                            bool mismatchIsFound = false;
 
                             foreach (string res in _newResourcesList)
                             {
                                 if (!_oldResourcesList.Contains(res))
                                 {
                                     row.DefaultCellStyle.BackColor = Color.Yellow;
-                                    matchIsFound = true;
+                                    mismatchIsFound = true;
                                     break;
                                 }
                             }
 
-                            if (!matchIsFound)
+                            if (!mismatchIsFound)
                             {
                                 foreach (string res in _oldResourcesList)
                                 {
                                     if (!_newResourcesList.Contains(res))
                                     {
                                         row.DefaultCellStyle.BackColor = Color.Yellow;
-                                        matchIsFound = true;
+                                        mismatchIsFound = true;
                                         break;
                                     }
                                 }

@@ -88,7 +88,7 @@ namespace Project_and_RenriVio_Synch
         {
             try
             {
-                string resourceName = mppResource.Text30;
+                string resourceUserId = mppResource.Text30;
                 string localCalendarName = mppResource.BaseCalendar != null ? mppResource.BaseCalendar : string.Empty;
 
                 string localOwnerName = string.Empty;
@@ -106,20 +106,20 @@ namespace Project_and_RenriVio_Synch
                 }
 
                 string renriVioOwnerName;
-                // Cached per resource name, including empty results, so each resource is looked up
+                // Cached per resource user id, including empty results, so each resource is looked up
                 // online at most once.
-                if (!renriVioResourceCalendarCache.TryGetValue(resourceName, out renriVioOwnerName))
+                if (!renriVioResourceCalendarCache.TryGetValue(resourceUserId, out renriVioOwnerName))
                 {
                     renriVioOwnerName = string.Empty;
-                    dynamic renriVioResource = opCode.GetSpecificRenriVioResource(resourceName);
+                    dynamic renriVioResource = opCode.GetSpecificRenriVioResource(resourceUserId);
                     if (renriVioResource != null)
                     {
                         dynamic resourceJson = JsonConvert.DeserializeObject(renriVioResource.ToString());
                         if (resourceJson != null && resourceJson.Fields != null && resourceJson.Fields["CalendarId"] != null)
-                            renriVioOwnerName = (string)resourceJson.Fields["CalendarId"].ToString();
+                            renriVioOwnerName = resourceJson.Fields["CalendarId"].ToString();
                     }
 
-                    renriVioResourceCalendarCache.Add(resourceName, renriVioOwnerName);
+                    renriVioResourceCalendarCache.Add(resourceUserId, renriVioOwnerName);
                 }
 
                 return !string.Equals(localOwnerName, renriVioOwnerName, StringComparison.OrdinalIgnoreCase);

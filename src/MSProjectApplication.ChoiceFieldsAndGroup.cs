@@ -24,38 +24,38 @@ namespace Project_and_RenriVio_Synch
         public void SynchMappedChoiceFieldsValuesToMPP(CookieContainer cookies, bool groupIsChanged, bool isButtonClick)
         {
             RenriVioCode renriVioCode = new RenriVioCode(_renriVioInstanceURL, cookies, GetSavedMPPCustomDocumentPropertyValue("RenriVio Config ID", Microsoft.Office.Core.MsoDocProperties.msoPropertyTypeString));
-            Dictionary<string, JToken> jtoken = renriVioCode.GetRenriVioTaskFieldsList();
-            Dictionary<string, string> dictionary = this.GetRenriVioTaskChoiceFieldsList(jtoken);
+            Dictionary<string, JToken> taskFields = renriVioCode.GetRenriVioTaskFieldsList();
+            Dictionary<string, string> choiceFields = this.GetRenriVioTaskChoiceFieldsList(taskFields);
             dynamic mappedFields = renriVioCode.GetMPPConnectorFieldsMapping();
             if (mappedFields != null)
             {
                 // Each pair maps a service field key to the name of a task custom field.
                 Dictionary<string, string> organizedMappedFieldsInDictionary = OrganizedMappedFieldsInDictionary(mappedFields, SynchDirection.AllDirection, IntegratedSystemKey.RenriVio);
-                foreach (KeyValuePair<string, string> keyValuePair in organizedMappedFieldsInDictionary)
+                foreach (KeyValuePair<string, string> mappedField in organizedMappedFieldsInDictionary)
                 {
-                    string text = keyValuePair.Value;
+                    string fieldName = mappedField.Value;
                     // Some field names must have spaces added before the app can resolve them to a
                     // field constant.
-                    if (MSProjectFields.FieldsNeedingSpaces.Contains(text))
+                    if (MSProjectFields.FieldsNeedingSpaces.Contains(fieldName))
                     {
-                        text = AddSpacesToFieldName(text);
+                        fieldName = AddSpacesToFieldName(fieldName);
                     }
-                    PjCustomField pjCustomField = (PjCustomField)MSProjectApplication._App.FieldNameToFieldConstant(text, PjFieldType.pjTask);
+                    PjCustomField pjCustomField = (PjCustomField)MSProjectApplication._App.FieldNameToFieldConstant(fieldName, PjFieldType.pjTask);
                     try
                     {
-                        if (jtoken.ContainsKey(keyValuePair.Key))
+                        if (taskFields.ContainsKey(mappedField.Key))
                         {
-                            JToken jtoken2 = jtoken[keyValuePair.Key];
-                            string text2 = MSProjectApplication._App.CustomFieldGetName(pjCustomField);
+                            JToken taskField = taskFields[mappedField.Key];
+                            string currentName = MSProjectApplication._App.CustomFieldGetName(pjCustomField);
                             // A null name and a name that differs both lead to a rename, so the
                             // field always ends up with the service's display name.
-                            if (text2 == null)
+                            if (currentName == null)
                             {
-                                MSProjectApplication._App.CustomFieldRename(pjCustomField, jtoken2["DisplayName"].ToString(), Type.Missing);
+                                MSProjectApplication._App.CustomFieldRename(pjCustomField, taskField["DisplayName"].ToString(), Type.Missing);
                             }
-                            else if (text2 != jtoken2["DisplayName"].ToString())
+                            else if (currentName != taskField["DisplayName"].ToString())
                             {
-                                MSProjectApplication._App.CustomFieldRename(pjCustomField, jtoken2["DisplayName"].ToString(), Type.Missing);
+                                MSProjectApplication._App.CustomFieldRename(pjCustomField, taskField["DisplayName"].ToString(), Type.Missing);
                             }
                         }
                     }
@@ -65,20 +65,20 @@ namespace Project_and_RenriVio_Synch
                         // entirely, and its lookup list is left untouched too.
                         continue;
                     }
-                    if (dictionary.ContainsKey(keyValuePair.Key))
+                    if (choiceFields.ContainsKey(mappedField.Key))
                     {
-                        string text3 = dictionary[keyValuePair.Key];
-                        if (!String.IsNullOrEmpty(text3))
+                        string choicesJson = choiceFields[mappedField.Key];
+                        if (!String.IsNullOrEmpty(choicesJson))
                         {
                             // The choice field's text is JSON mapping each choice id to its label,
                             // for example {"7":"High"} becomes the entry "High" with the
                             // description "(Id: 7)".
-                            Dictionary<string, string> dictionary2 = JsonConvert.DeserializeObject<Dictionary<string, string>>(text3);
-                            if (dictionary2 != null)
+                            Dictionary<string, string> choices = JsonConvert.DeserializeObject<Dictionary<string, string>>(choicesJson);
+                            if (choices != null)
                             {
-                                Dictionary<string, string> dictionary3 = new Dictionary<string, string>();
-                                Dictionary<string, int> dictionary4 = new Dictionary<string, int>();
-                                int num = 1;
+                                Dictionary<string, string> existingValues = new Dictionary<string, string>();
+                                Dictionary<string, int> existingIndexes = new Dictionary<string, int>();
+                                int index = 1;
                                 while (true)
                                 {
                                     try
@@ -94,36 +94,36 @@ namespace Project_and_RenriVio_Synch
                                         }
                                         else
                                         {
-                                            string key = MSProjectApplication._App.CustomFieldValueListGetItem(pjCustomField, PjValueListItem.pjValueListDescription, num);
-                                            string key2 = MSProjectApplication._App.CustomFieldValueListGetItem(pjCustomField, PjValueListItem.pjValueListValue, num);
+                                            string id = MSProjectApplication._App.CustomFieldValueListGetItem(pjCustomField, PjValueListItem.pjValueListDescription, index);
+                                            string value = MSProjectApplication._App.CustomFieldValueListGetItem(pjCustomField, PjValueListItem.pjValueListValue, index);
                                             // Only descriptions in the "(Id: x)" form are reduced
                                             // to the bare id, so "(Id: 42)" becomes "42". Any
                                             // other description is used as it stands and only
                                             // matches a choice whose id equals it.
-                                            if (key.StartsWith("(Id: ") && key.EndsWith(")"))
+                                            if (id.StartsWith("(Id: ") && id.EndsWith(")"))
                                             {
-                                                key = key.Replace("(Id: ", "");
-                                                key = key.Replace(")", "");
+                                                id = id.Replace("(Id: ", "");
+                                                id = id.Replace(")", "");
                                             }
-                                            if (!dictionary3.ContainsKey(key))
+                                            if (!existingValues.ContainsKey(id))
                                             {
-                                                dictionary3.Add(key, key2);
+                                                existingValues.Add(id, value);
                                             }
                                             else
                                             {
                                                 // If two entries carry the same id, the later one
                                                 // wins, for both its value and its index.
-                                                dictionary3[key] = key2;
+                                                existingValues[id] = value;
                                             }
-                                            if (!dictionary4.ContainsKey(key))
+                                            if (!existingIndexes.ContainsKey(id))
                                             {
-                                                dictionary4.Add(key, num);
+                                                existingIndexes.Add(id, index);
                                             }
                                             else
                                             {
-                                                dictionary4[key] = num;
+                                                existingIndexes[id] = index;
                                             }
-                                            num++;
+                                            index++;
                                         }
                                     }
                                     catch
@@ -134,7 +134,7 @@ namespace Project_and_RenriVio_Synch
                                 // No existing entries were found, so the field is set up as a
                                 // value-list field before choices are added. A failure is shown to
                                 // the user, but adding the choices is still attempted.
-                                if (dictionary3.Count <= 0)
+                                if (existingValues.Count <= 0)
                                 {
                                     try
                                     {
@@ -142,30 +142,30 @@ namespace Project_and_RenriVio_Synch
                                     }
                                     catch (Exception ex)
                                     {
-                                        MessageBox.Show("Error: Could not set this custom field (" + text + ") as a lookup type (" + ex.Message + ")", "RenriVio Mapped Choice Fields");
+                                        MessageBox.Show("Error: Could not set this custom field (" + fieldName + ") as a lookup type (" + ex.Message + ")", "RenriVio Mapped Choice Fields");
                                     }
                                 }
-                                foreach (KeyValuePair<string, string> keyValuePair2 in dictionary2)
+                                foreach (KeyValuePair<string, string> choice in choices)
                                 {
-                                    string text4 = "(Id: " + keyValuePair2.Key + ")";
-                                    if (dictionary3.ContainsKey(keyValuePair2.Key) && dictionary4.ContainsKey(keyValuePair2.Key))
+                                    string description = "(Id: " + choice.Key + ")";
+                                    if (existingValues.ContainsKey(choice.Key) && existingIndexes.ContainsKey(choice.Key))
                                     {
-                                        string text5 = keyValuePair2.Value;
-                                        string text6 = dictionary3[keyValuePair2.Key];
+                                        string label = choice.Value;
+                                        string existingValue = existingValues[choice.Key];
                                         // Only an entry whose text differs from the choice's label
                                         // is replaced, at its old index, so entry order is kept.
                                         // If the delete fails or throws, the old entry stays as it
                                         // is.
-                                        if (text6 != null && !text6.Equals(text5))
+                                        if (existingValue != null && !existingValue.Equals(label))
                                         {
                                             // The cast to short overflows silently if a list ever
                                             // holds more than 32767 entries.
-                                            short num2 = (short)dictionary4[keyValuePair2.Key];
+                                            short listIndex = (short)existingIndexes[choice.Key];
                                             try
                                             {
-                                                if (MSProjectApplication._App.CustomFieldValueListDelete(pjCustomField, num2))
+                                                if (MSProjectApplication._App.CustomFieldValueListDelete(pjCustomField, listIndex))
                                                 {
-                                                    MSProjectApplication._App.CustomFieldValueListAdd(pjCustomField, keyValuePair2.Value, (object)text4, (object)"", (object)num2, Type.Missing);
+                                                    MSProjectApplication._App.CustomFieldValueListAdd(pjCustomField, choice.Value, description, "", listIndex, Type.Missing);
                                                 }
                                             }
                                             catch
@@ -178,7 +178,7 @@ namespace Project_and_RenriVio_Synch
                                         // Choices with no matching entry are appended at the end
                                         // of the list. Existing entries whose ids are no longer
                                         // among the choices are not removed here.
-                                        MSProjectApplication._App.CustomFieldValueListAdd(pjCustomField, keyValuePair2.Value, (object)text4, Type.Missing, Type.Missing, Type.Missing);
+                                        MSProjectApplication._App.CustomFieldValueListAdd(pjCustomField, choice.Value, description, Type.Missing, Type.Missing, Type.Missing);
                                     }
                                 }
                             }

@@ -26,7 +26,7 @@ namespace Project_and_RenriVio_Synch
             else
             {
                 List<object> opCostCategoriesList = new List<object>();
-                foreach (dynamic item in (IEnumerable)JsonConvert.DeserializeObject(opCostCategories))
+                foreach (dynamic item in JsonConvert.DeserializeObject(opCostCategories))
                 {
                     RenriVioCostCategory opcostCategory = new RenriVioCostCategory();
                     // Strips commas and square brackets from names, so "[Travel, Hotel]" becomes

@@ -22,8 +22,8 @@ namespace Project_and_RenriVio_Synch
         /// </summary>
         private Dictionary<string, string> OrganizedMappedFieldsInDictionary(dynamic fieldsMappedCollection, SynchDirection synchDir, IntegratedSystemKey system)
         {
-            string resourceName = "";
-            string resourceNameOfMapping = "";
+            string keyFieldName = "";
+            string valueFieldName = "";
             List<string> directionStringList = new List<string>();
             Dictionary<string, string> returnDic = new Dictionary<string, string>();
 
@@ -51,13 +51,13 @@ namespace Project_and_RenriVio_Synch
             // The key comes from the side named by system and the value from the opposite side.
             if (system == IntegratedSystemKey.RenriVio)
             {
-                resourceName = "RenriVioField";
-                resourceNameOfMapping = "MPPField";
+                keyFieldName = "RenriVioField";
+                valueFieldName = "MPPField";
             }
             else if (system == IntegratedSystemKey.MPP)
             {
-                resourceName = "MPPField";
-                resourceNameOfMapping = "RenriVioField";
+                keyFieldName = "MPPField";
+                valueFieldName = "RenriVioField";
             }
 
             foreach (dynamic availableField in fieldsMappedCollection)
@@ -68,9 +68,9 @@ namespace Project_and_RenriVio_Synch
                 {
                     // The first mapping seen for a key wins and later duplicates are skipped, so
                     // Add never throws on a repeated field name.
-                    if (!returnDic.ContainsKey(availableField[resourceName].ToString()))
+                    if (!returnDic.ContainsKey(availableField[keyFieldName].ToString()))
                     {
-                        returnDic.Add(availableField[resourceName].ToString(), availableField[resourceNameOfMapping].ToString());
+                        returnDic.Add(availableField[keyFieldName].ToString(), availableField[valueFieldName].ToString());
                     }
                 }
             }

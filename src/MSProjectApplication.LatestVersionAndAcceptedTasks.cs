@@ -18,17 +18,15 @@ namespace Project_and_RenriVio_Synch
         public static string GetLatestVersionNumber()
         {
             string localUpdateInstallerVersionUrl = ConfigurationManager.AppSettings["InstallerVersionURL"];
-            Version installedVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
             dynamic updateJson = GetVersion(localUpdateInstallerVersionUrl);
             if (updateJson != null)
             {
                 var majorVersion = updateJson["Version"]["Major"].ToString();
                 var minorVersion = updateJson["Version"]["Minor"].ToString();
                 var updateVersion = updateJson["Version"]["Update"].ToString();
-                string UpdateInstallerversion = majorVersion + "." + minorVersion + "." + updateVersion;
-                return UpdateInstallerversion;
+                return majorVersion + "." + minorVersion + "." + updateVersion;
             }
-            return System.String.Empty;
+            return string.Empty;
         }
 
         public static void SetHasUpdateValueOnSelectedTasks()
@@ -55,7 +53,6 @@ namespace Project_and_RenriVio_Synch
                     var response = renriVioCode.SetTasksApproval(item.Key, 1, tasks);
                     if (response != null)
                     {
-                        response.ToString();
                         // The response is compared as serialized JSON, so the expected text
                         // includes its quotes.
                         if (response.ToString() == "\"Update Successful\"")

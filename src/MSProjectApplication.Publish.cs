@@ -24,7 +24,7 @@ namespace Project_and_RenriVio_Synch
         /// </summary>
         public void PublishTaskOnClick(System.Net.CookieContainer c, bool isRepublishOnUpdate = false)
         {
-            Dictionary<string, string> valueDictionary = null;
+            Dictionary<string, string> fieldsMapped = null;
 
             // Only tasks with a name and an Active value that parses as true are sent; null
             // entries are skipped. Active is parsed from its string form, so any other text there
@@ -158,9 +158,9 @@ namespace Project_and_RenriVio_Synch
                                     }
                                     if (goCreateTask)
                                     {
-                                        //clear out existing tasks
-                                        bool clearOutExistingTasks = true;
-                                        bool doublePublishTask = false;
+                                        // Existing tasks of a newly connected plan are overwritten only when the user agrees
+                                        bool continuePublish = true;
+                                        bool deleteExistingTasks = false;
                                         // The overwrite check only runs for a plan connected
                                         // during this run, and only against the first Task-type
                                         // work type; if there is none, FirstOrDefault passes null.
@@ -176,21 +176,21 @@ namespace Project_and_RenriVio_Synch
                                                 if (result == DialogResult.Yes)
                                                 {
                                                     // Yes is passed on to ConstructTaskForImport as
-                                                    // doublePublishTask. Any other answer disconnects
+                                                    // deleteExistingTasks. Any other answer disconnects
                                                     // the newly chosen plan and skips the publish.
-                                                    doublePublishTask = true;
+                                                    deleteExistingTasks = true;
                                                 }
                                                 else
                                                 {
                                                     SaveToMPPCustomDocumentProperties("RenriVio Plan ID", string.Empty, Microsoft.Office.Core.MsoDocProperties.msoPropertyTypeString, false);
                                                     SaveToMPPCustomDocumentProperties("RenriVio Plan Name", string.Empty, Microsoft.Office.Core.MsoDocProperties.msoPropertyTypeString, false);
-                                                    clearOutExistingTasks = false;
+                                                    continuePublish = false;
                                                 }
                                             }
                                         }
 
 
-                                        if (clearOutExistingTasks)
+                                        if (continuePublish)
                                         {
                                             // Runs before the progress form opens, so the
                                             // has-update values are set even when the IsFormOpen
@@ -222,16 +222,16 @@ namespace Project_and_RenriVio_Synch
                                                 var taskConnectorMapping = renriVioCode.GetMPPConnectorFieldsMapping();
                                                 if (taskConnectorMapping != null)
                                                 {
-                                                    // Without a connector mapping, valueDictionary stays
+                                                    // Without a connector mapping, fieldsMapped stays
                                                     // null and is passed on as null.
-                                                    valueDictionary = OrganizedMappedFieldsInDictionary(taskConnectorMapping, SynchDirection.RenriVio, IntegratedSystemKey.RenriVio);
+                                                    fieldsMapped = OrganizedMappedFieldsInDictionary(taskConnectorMapping, SynchDirection.RenriVio, IntegratedSystemKey.RenriVio);
                                                 }
 
                                                 formTaskImportProgress.progressBar1.Value += tasksToPublish.Count() * 2;
                                                 formTaskImportProgress.progressBar1.Show();
 
-                                                bool isProject2013XExtensibilitySet = false;
-                                                bool projectInfoUseCostTables = false;
+                                                bool hasResourceCalendarMismatch = false;
+                                                bool nonTableACostRateDetected = false;
                                                 List<object> renriVioResources = null;
                                                 // A failure fetching or building resources is
                                                 // swallowed and the publish goes on with
@@ -245,9 +245,9 @@ namespace Project_and_RenriVio_Synch
                                                 }
 
                                                 // Both ref flags are set inside this call.
-                                                // projectInfoUseCostTables drives the cost-table
+                                                // nonTableACostRateDetected drives the cost-table
                                                 // warning after a successful request.
-                                                var imports = ConstructTaskForImport(projectID, tasksToPublish, valueDictionary, taskChoiceFields, formTaskImportProgress, ref isProject2013XExtensibilitySet, ref projectInfoUseCostTables, doublePublishTask, renriVioCode, renriVioResources);
+                                                var imports = ConstructTaskForImport(projectID, tasksToPublish, fieldsMapped, taskChoiceFields, formTaskImportProgress, ref hasResourceCalendarMismatch, ref nonTableACostRateDetected, deleteExistingTasks, renriVioCode, renriVioResources);
 
                                                 // The import is sent with an empty work type GUID
                                                 // and the full task count, whatever
@@ -268,7 +268,7 @@ namespace Project_and_RenriVio_Synch
                                                     // unlike the calendar flag above, so "True" does not
                                                     // enable it.
                                                     bool syncCostTables = GetSavedMPPCustomDocumentPropertyValue("Synch Cost Tables", Microsoft.Office.Core.MsoDocProperties.msoPropertyTypeString) == "true";
-                                                    if (projectInfoUseCostTables && syncCostTables)
+                                                    if (nonTableACostRateDetected && syncCostTables)
                                                     {
                                                         MessageBox.Show("At least one resource has Cost Table values in RenriVio and is not using Cost Table A in Project. The RenriVio Cost Table sync only supports Table A. Cost values may not align with what is configured in RenriVio.", "Cost Rate Table Warning", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                                                     }

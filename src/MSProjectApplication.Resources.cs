@@ -34,8 +34,7 @@ namespace Project_and_RenriVio_Synch
 				{
 					renriVioRes.Inactive = isInactive;
 				}
-				bool flag = includeInactive || !isInactive;
-				if (flag)
+				if (includeInactive || !isInactive)
 				{
 					if (bool.TryParse(resource.Generic.ToString(), out isGeneric))
 					{
@@ -61,19 +60,19 @@ namespace Project_and_RenriVio_Synch
 						decimal.TryParse(resource.Fields["Quantity"].ToString(), out quantity);
 					}
 					renriVioRes.Quantity = quantity;
-					string resourceType = string.Empty;
+					string financialResourceType = string.Empty;
 					if (resource.Fields["OP_Financial_ResourceType"] != null && resource.Fields["OP_Financial_ResourceType"].ToString() != "")
 					{
-						resourceType = resource.Fields["OP_Financial_ResourceType"].ToString();
+						financialResourceType = resource.Fields["OP_Financial_ResourceType"].ToString();
 					}
-					renriVioRes.OP_Financial_ResourceType = resourceType;
-					string resourceType2 = string.Empty;
+					renriVioRes.OP_Financial_ResourceType = financialResourceType;
+					string resourceType = string.Empty;
 					if (resource.Fields["Resource_ResourceType"] != null && resource.Fields["Resource_ResourceType"].ToString() != "")
 					{
 						// Lower-cased here, so later comparisons should use lower-case type names.
-						resourceType2 = resource.Fields["Resource_ResourceType"].ToString().ToLower();
+						resourceType = resource.Fields["Resource_ResourceType"].ToString().ToLower();
 					}
-					renriVioRes.Resource_ResourceType = resourceType2;
+					renriVioRes.Resource_ResourceType = resourceType;
 					List<MSProjectApplication.RenriVioCostRateEntry> objCostRate = null;
 					if (resource.CostRate != null)
 					{
@@ -82,8 +81,7 @@ namespace Project_and_RenriVio_Synch
 						try
 						{
 							string costRateStr = resource.CostRate.ToString();
-							bool flag2 = !string.IsNullOrEmpty(costRateStr);
-							if (flag2)
+							if (!string.IsNullOrEmpty(costRateStr))
 							{
 								objCostRate = JsonConvert.DeserializeObject<List<MSProjectApplication.RenriVioCostRateEntry>>(costRateStr);
 							}

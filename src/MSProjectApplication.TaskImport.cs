@@ -59,17 +59,6 @@ namespace Project_and_RenriVio_Synch
 				hpd = (decimal)hoursPerDay;
 			}
 
-			_ = _App.ActiveProject.CurrencySymbol;
-			_ = _App.ActiveProject.DefaultDurationUnits;
-			_ = _App.ActiveProject.DefaultWorkUnits;
-
-			List<string> durationPossibleVariations = new List<string>() { "d", "dy", "dys", "day", "days" };
-			List<string> minutesPossibleVariations = new List<string>() { "m", "min", "mins", "minute", "minutes" };
-			List<string> hourPossibleVariations = new List<string>() { "h", "hr", "hrs", "hour", "hours" };
-			List<string> weekPossibleVariations = new List<string>() { "w", "wk", "wks", "week", "weeks" };
-			List<string> monthPossibleVariations = new List<string>() { "mo", "mon", "mons", "month", "months" };
-			List<string> yearPossibleVariations = new List<string>() { "y", "yr", "yrs", "year", "years" };
-
 			if (_App.ActiveProject.DefaultStartTime != null)
 			{
 				DateTime.TryParse(_App.ActiveProject.DefaultStartTime.ToString(), out defaultStartTime);
@@ -79,8 +68,8 @@ namespace Project_and_RenriVio_Synch
 			{
 				DateTime.TryParse(_App.ActiveProject.DefaultFinishTime.ToString(), out defaultFinishTime);
 			}
-			dynamic ob = new ExpandoObject();
-			ob.CustomMapping = new Dictionary<string, string>();
+			dynamic payload = new ExpandoObject();
+			payload.CustomMapping = new Dictionary<string, string>();
 
 			dynamic tasks = new Newtonsoft.Json.Linq.JArray();
 
@@ -111,10 +100,10 @@ namespace Project_and_RenriVio_Synch
 				if (t.TaskDependencies != null)
 				{
 					List<MPPSuccessors> taskPredecessors = new List<MPPSuccessors>();
-					foreach (Microsoft.Office.Interop.MSProject.TaskDependency td in t.TaskDependencies)
+					foreach (Microsoft.Office.Interop.MSProject.TaskDependency dependency in t.TaskDependencies)
 					{
-						string fromGUID = td.From.Guid.ToLower();
-						string toGUID = td.To.Guid.ToLower();
+						string fromGUID = dependency.From.Guid.ToLower();
+						string toGUID = dependency.To.Guid.ToLower();
 						// Only links where this task is the predecessor are kept, so each link is
 						// stored once, under the task it starts from, even though both ends list
 						// it in their TaskDependencies.
@@ -123,21 +112,21 @@ namespace Project_and_RenriVio_Synch
 							// Link types are coded as 0 = start-to-start, 1 = start-to-finish, 2 =
 							// finish-to-start, 3 = finish-to-finish. Any type not named in the
 							// switch stays at finish-to-start.
-							int tLType = 2;
+							int linkType = 2;
 
-							switch (td.Type.ToString())
+							switch (dependency.Type.ToString())
 							{
 								case "pjFinishToFinish":
-									tLType = 3;
+									linkType = 3;
 									break;
 								case "pjFinishToStart":
-									tLType = 2;
+									linkType = 2;
 									break;
 								case "pjStartToStart":
-									tLType = 0;
+									linkType = 0;
 									break;
 								case "pjStartToFinish":
-									tLType = 1;
+									linkType = 1;
 									break;
 							}
 
@@ -146,13 +135,13 @@ namespace Project_and_RenriVio_Synch
 							// minutes becomes 960 / 480 = 2 days. A zero HoursPerDay would divide
 							// by zero and yield infinity or NaN, because the hpd fallback is not
 							// used here.
-							dynamic tLag = double.Parse(td.Lag.ToString()) / (hoursPerDay * 60);
+							dynamic lag = double.Parse(dependency.Lag.ToString()) / (hoursPerDay * 60);
 
 							MPPSuccessors plannedSuccessor = new MPPSuccessors();
 							plannedSuccessor.From = fromGUID;
 							plannedSuccessor.To = toGUID;
-							plannedSuccessor.Type = tLType;
-							plannedSuccessor.Lag = (double)tLag;
+							plannedSuccessor.Type = linkType;
+							plannedSuccessor.Lag = (double)lag;
 							plannedSuccessor.LagUnit = "d";
 							plannedSuccessor.Bidirectional = false;
 
@@ -175,24 +164,24 @@ namespace Project_and_RenriVio_Synch
 				// whose parent was not selected gets an empty TaskParentUID.
 				if (t.OutlineChildren != null)
 				{
-					foreach (Task ot in t.OutlineChildren)
+					foreach (Task child in t.OutlineChildren)
 					{
 						// Children are indexed by the parent loop before the child itself may be
 						// reached, so the order of tasksList does not matter for parents that
 						// appear earlier. A child listed before its parent still finds no entry
 						// when its own JSON is built, and keeps an empty TaskParentUID.
-						if (!projTaskUIDParentDict.ContainsKey(ot.Guid.ToLower()))
+						if (!projTaskUIDParentDict.ContainsKey(child.Guid.ToLower()))
 						{
-							projTaskUIDParentDict.Add(ot.Guid.ToLower(), mppTaskUID.ToLower());
+							projTaskUIDParentDict.Add(child.Guid.ToLower(), mppTaskUID.ToLower());
 						}
 						else
 						{
-							projTaskUIDParentDict[ot.Guid.ToLower()] = mppTaskUID.ToLower();
+							projTaskUIDParentDict[child.Guid.ToLower()] = mppTaskUID.ToLower();
 						}
 					}
 				}
 
-				Dictionary<string, MPPTaskAssignment> newAs = new Dictionary<string, MPPTaskAssignment>();
+				Dictionary<string, MPPTaskAssignment> taskAssignments = new Dictionary<string, MPPTaskAssignment>();
 				foreach (Assignment a in t.Assignments)
 				{
 					Resource res = a.Resource;
@@ -201,7 +190,7 @@ namespace Project_and_RenriVio_Synch
 					// ignored and the first one wins.
 					if (!string.IsNullOrEmpty(res.Text30))
 					{
-						if (!newAs.ContainsKey(res.Text30))
+						if (!taskAssignments.ContainsKey(res.Text30))
 						{
 							// Units
 							// For Tasks, the Units Assignment field shows the number of units being assigned to a task.
@@ -209,7 +198,7 @@ namespace Project_and_RenriVio_Synch
 							decimal mppU = 0;
 							decimal pEffort = 0;
 							decimal mppCost = 0;
-							decimal mppEffort = 0;
+							decimal mppTaskDuration = 0;
 							if (a.Units != null)
 							{
 								decimal.TryParse(string.Format("{0}", a.Units), out mppU);
@@ -246,10 +235,10 @@ namespace Project_and_RenriVio_Synch
 								// This is the task duration, not the assignment duration. Every
 								// assignment on the task gets the same value, converted from
 								// minutes to hours.
-								decimal.TryParse(string.Format("{0}", t.Duration), out mppEffort);
-								if (mppEffort != 0)
+								decimal.TryParse(string.Format("{0}", t.Duration), out mppTaskDuration);
+								if (mppTaskDuration != 0)
 								{
-									mppEffort = Math.Round(mppEffort / 60, 2);
+									mppTaskDuration = Math.Round(mppTaskDuration / 60, 2);
 								}
 
 							}
@@ -260,21 +249,21 @@ namespace Project_and_RenriVio_Synch
 								// Count
 								opA.MPPQuantity = mppU;
 								opA.MppWork = pEffort;
-								opA.MppTaskDuration = mppEffort;
+								opA.MppTaskDuration = mppTaskDuration;
 							}
 							else if (a.ResourceType == PjResourceTypes.pjResourceTypeCost)
 							{
 								// Cost	
 								opA.MPPCost = mppCost;
 								opA.MppWork = pEffort;
-								opA.MppTaskDuration = mppEffort;
+								opA.MppTaskDuration = mppTaskDuration;
 							}
 							else
 							{
 								// Work
 								opA.MppUnit = mppU;
 								opA.MppWork = pEffort;
-								opA.MppTaskDuration = mppEffort;
+								opA.MppTaskDuration = mppTaskDuration;
 							}
 
 							// This flag is sticky across the whole call. Once it is set by any
@@ -289,16 +278,16 @@ namespace Project_and_RenriVio_Synch
 									// CostRateTable and leaves the flag unchanged.
 									if ((int)(a.CostRateTable) != 0)
 									{
-										bool cInCosts = false;
+										bool hasCostRates = false;
 										if (resourcesConstructed.ContainsKey(res.Text30))
 										{
-											dynamic fInfo = resourcesConstructed[res.Text30];
-											if (fInfo.CostRate != null && fInfo.CostRate.Count > 0)
+											dynamic resourceInfo = resourcesConstructed[res.Text30];
+											if (resourceInfo.CostRate != null && resourceInfo.CostRate.Count > 0)
 											{
-												cInCosts = true;
+												hasCostRates = true;
 											}
 										}
-										if (cInCosts)
+										if (hasCostRates)
 										{
 											nonTableACostRateDetected = true;
 										}
@@ -396,7 +385,7 @@ namespace Project_and_RenriVio_Synch
 
 								}
 							}
-							newAs.Add(res.Text30, opA);
+							taskAssignments.Add(res.Text30, opA);
 						}
 					}
 				}
@@ -418,7 +407,7 @@ namespace Project_and_RenriVio_Synch
 								fieldName = AddSpacesToFieldName(fieldName);
 							}
 
-							Microsoft.Office.Interop.MSProject.PjField pjPlanField = ((_MSProject)_App).FieldNameToFieldConstant(fieldName, Microsoft.Office.Interop.MSProject.PjFieldType.pjTask);
+							Microsoft.Office.Interop.MSProject.PjField pjPlanField = _App.FieldNameToFieldConstant(fieldName, Microsoft.Office.Interop.MSProject.PjFieldType.pjTask);
 
 							if (pjPlanField != PjField.pjTaskDurationText)
 							{
@@ -445,7 +434,7 @@ namespace Project_and_RenriVio_Synch
 									}
 									else
 									{
-										DateTime surDateTime = DateTime.Now;
+										DateTime dateValue = DateTime.Now;
 										if (MSProjectFields.CostFieldList.Contains(f.Value))
 										{
 											object cField = OfficeUtilityFunction.GetTaskCostFieldObject(f.Value, t);
@@ -545,7 +534,7 @@ namespace Project_and_RenriVio_Synch
 										else if (MSProjectFields.DateFieldList.Contains(f.Value))
 										{
 											object dField = OfficeUtilityFunction.GetTaskDateFieldObject(f.Value, t);
-											if (dField != null && DateTime.TryParse(dField.ToString(), out surDateTime))
+											if (dField != null && DateTime.TryParse(dField.ToString(), out dateValue))
 											{
 												// Names containing "Start" or "Date" take the start
 												// hour. This is checked before "Finish", so a name
@@ -554,14 +543,14 @@ namespace Project_and_RenriVio_Synch
 												{
 													if (setTimes)
 													{
-														surDateTime = surDateTime.Date.AddHours(defaultStartTime.Hour);
+														dateValue = dateValue.Date.AddHours(defaultStartTime.Hour);
 													}
 												}
 												else if (f.Value.Contains("Finish"))
 												{
 													if (setTimes)
 													{
-														surDateTime = surDateTime.Date.AddHours(defaultFinishTime.Hour);
+														dateValue = dateValue.Date.AddHours(defaultFinishTime.Hour);
 													}
 
 													// A milestone's Finish gets the start hour, so that
@@ -572,7 +561,7 @@ namespace Project_and_RenriVio_Synch
 														{
 															if (setTimes)
 															{
-																surDateTime = surDateTime.Date.AddHours(defaultStartTime.Hour);
+																dateValue = dateValue.Date.AddHours(defaultStartTime.Hour);
 															}
 														}
 													}
@@ -580,7 +569,7 @@ namespace Project_and_RenriVio_Synch
 
 												// The date is sent in a fixed invariant format,
 												// independent of the user's locale.
-												pValue = surDateTime.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+												pValue = dateValue.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
 											}
 										}
 										else if (f.Value == "Notes")
@@ -608,17 +597,17 @@ namespace Project_and_RenriVio_Synch
 						// Only calendar names ending in "(id)" are carried over, and the id must
 						// be a GUID or "RenriVio", which maps to "General". Any other calendar
 						// name is not sent.
-						Match m = Regex.Match(t.Calendar, @"\(([^)]+)\)$");
+						Match match = Regex.Match(t.Calendar, @"\(([^)]+)\)$");
 
-						if (m.Success)
+						if (match.Success)
 						{
-							if (Guid.TryParse(m.Groups[1].Value, out _) || m.Groups[1].Value == "RenriVio")
+							if (Guid.TryParse(match.Groups[1].Value, out _) || match.Groups[1].Value == "RenriVio")
 							{
-								var mV = m.Groups[1].Value == "RenriVio" ? "General" : m.Groups[1].Value;
-								if (!string.IsNullOrEmpty(mV))
+								var calendarId = match.Groups[1].Value == "RenriVio" ? "General" : match.Groups[1].Value;
+								if (!string.IsNullOrEmpty(calendarId))
 								{
 
-									mappedRes["CalendarId"] = mV;
+									mappedRes["CalendarId"] = calendarId;
 
 								}
 							}
@@ -668,17 +657,17 @@ namespace Project_and_RenriVio_Synch
 						if (constraintType != PjConstraint.pjASAP && constraintType != PjConstraint.pjALAP)
 						{
 							object dField = OfficeUtilityFunction.GetTaskDateFieldObject("ConstraintDate", t);
-							DateTime surDateTime;
-							if (dField != null && DateTime.TryParse(dField.ToString(), out surDateTime))
+							DateTime dateValue;
+							if (dField != null && DateTime.TryParse(dField.ToString(), out dateValue))
 							{
 								if (setTimes)
 								{
 									// Finish-type constraints get the default finish hour, and the
 									// others get the start hour.
-									surDateTime = surDateTime.Date.AddHours((constraintType == PjConstraint.pjMFO || constraintType == PjConstraint.pjFNET || constraintType == PjConstraint.pjFNLT) ? defaultFinishTime.Hour : defaultStartTime.Hour);
+									dateValue = dateValue.Date.AddHours((constraintType == PjConstraint.pjMFO || constraintType == PjConstraint.pjFNET || constraintType == PjConstraint.pjFNLT) ? defaultFinishTime.Hour : defaultStartTime.Hour);
 								}
 
-								mappedRes["constraintDate"] = surDateTime.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+								mappedRes["constraintDate"] = dateValue.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
 							}
 						}
 						else
@@ -701,7 +690,7 @@ namespace Project_and_RenriVio_Synch
 				task.TaskUID = mppTaskUID.ToLower();
 				task.TaskParentUID = taskUIDParent;
 				task.TaskIndex = taskIndex;
-				task.TaskAssignedResources = Newtonsoft.Json.Linq.JToken.FromObject(newAs);
+				task.TaskAssignedResources = Newtonsoft.Json.Linq.JToken.FromObject(taskAssignments);
 				task.TaskFields = Newtonsoft.Json.Linq.JToken.FromObject(mappedRes);
 				tasks.Add(task);
 
@@ -732,7 +721,7 @@ namespace Project_and_RenriVio_Synch
 							fieldName = AddSpacesToFieldName(fieldName);
 						}
 
-						Microsoft.Office.Interop.MSProject.PjField pjPlanField = ((_MSProject)_App).FieldNameToFieldConstant(fieldName, Microsoft.Office.Interop.MSProject.PjFieldType.pjTask); ;
+						Microsoft.Office.Interop.MSProject.PjField pjPlanField = _App.FieldNameToFieldConstant(fieldName, Microsoft.Office.Interop.MSProject.PjFieldType.pjTask);
 
 						if (pjPlanField != PjField.pjTaskDurationText)
 						{
@@ -756,7 +745,7 @@ namespace Project_and_RenriVio_Synch
 								}
 								else
 								{
-									DateTime surDateTime = DateTime.Now;
+									DateTime dateValue = DateTime.Now;
 									if (MSProjectFields.CostFieldList.Contains(f.Value))
 									{
 										object cField = OfficeUtilityFunction.GetTaskCostFieldObject(f.Value, summaryTask);
@@ -849,24 +838,24 @@ namespace Project_and_RenriVio_Synch
 									else if (MSProjectFields.DateFieldList.Contains(f.Value))
 									{
 										object dField = OfficeUtilityFunction.GetTaskDateFieldObject(f.Value, summaryTask);
-										if (dField != null && DateTime.TryParse(dField.ToString(), out surDateTime))
+										if (dField != null && DateTime.TryParse(dField.ToString(), out dateValue))
 										{
 											if (f.Value.Contains("Start") || f.Value.Contains("Date"))
 											{
 												if (setTimes)
 												{
-													surDateTime = surDateTime.Date.AddHours(defaultStartTime.Hour);
+													dateValue = dateValue.Date.AddHours(defaultStartTime.Hour);
 												}
 											}
 											else if (f.Value.Contains("Finish"))
 											{
 												if (setTimes)
 												{
-													surDateTime = surDateTime.Date.AddHours(defaultFinishTime.Hour);
+													dateValue = dateValue.Date.AddHours(defaultFinishTime.Hour);
 												}
 											}
 
-											pValue = surDateTime.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+											pValue = dateValue.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
 										}
 									}
 									else if (f.Value == "Notes")
@@ -888,14 +877,14 @@ namespace Project_and_RenriVio_Synch
 
 			List<string> mappedPlanFields = new List<string>();
 
-			ob.Tasks = tasks;
-			ob.TaskDependencies = Newtonsoft.Json.Linq.JToken.FromObject(mppTaskSuccessorsDict);
-			ob.PlanSummaryFields = Newtonsoft.Json.Linq.JToken.FromObject(planSummaryFields);
-			ob.MPPTaskGUIDS = explicitlySelectedTaskUIDs;
-			ob.DeleteExistingTasks = deleteExistingTasks;
-			ob.MappedFields = mappedPlanFields;
-			ob.IntegrationVersion = 0;
-			return ob;
+			payload.Tasks = tasks;
+			payload.TaskDependencies = Newtonsoft.Json.Linq.JToken.FromObject(mppTaskSuccessorsDict);
+			payload.PlanSummaryFields = Newtonsoft.Json.Linq.JToken.FromObject(planSummaryFields);
+			payload.MPPTaskGUIDS = explicitlySelectedTaskUIDs;
+			payload.DeleteExistingTasks = deleteExistingTasks;
+			payload.MappedFields = mappedPlanFields;
+			payload.IntegrationVersion = 0;
+			return payload;
 		}
 
 		#endregion

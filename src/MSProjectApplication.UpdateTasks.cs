@@ -108,7 +108,7 @@ namespace Project_and_RenriVio_Synch
                                                 {
                                                     string FieldName = entry.Value;
                                                     // The same spacing rule has to be applied here and
-                                                    // at line 153. Otherwise the column names and the
+                                                    // in the row loop below. Otherwise the column names and the
                                                     // row keys stop matching.
                                                     if (MSProjectFields.FieldsNeedingSpaces.Contains(entry.Value))
                                                     {
@@ -118,9 +118,9 @@ namespace Project_and_RenriVio_Synch
                                                     // Mapped names are resolved through Project's own
                                                     // field constants, so a custom alias and its
                                                     // canonical name land in one column. Names that do
-                                                    // not resolve produce no column. At line 160 their
-                                                    // values are never written.
-                                                    PjField MPPField = ((_MSProject)_App).FieldNameToFieldConstant(FieldName, PjFieldType.pjTask);
+                                                    // not resolve produce no column. The row loop below
+                                                    // never writes their values.
+                                                    PjField MPPField = _App.FieldNameToFieldConstant(FieldName, PjFieldType.pjTask);
                                                     String sRealFieldName = _App.FieldConstantToFieldName(MPPField);
 
                                                     if (!String.IsNullOrEmpty(sRealFieldName))
@@ -137,7 +137,7 @@ namespace Project_and_RenriVio_Synch
                                                 // case-insensitively. If two resources share a code,
                                                 // the first one kept wins. The index is filled only
                                                 // when calendar import on update is on, the same
-                                                // condition that gates line 58. Note that it is not
+                                                // condition that gates the calendar sync. Note that it is not
                                                 // read anywhere in this method.
                                                 Dictionary<string, Microsoft.Office.Interop.MSProject.Resource> resourceMPPHashtable = new Dictionary<string, Microsoft.Office.Interop.MSProject.Resource>(StringComparer.OrdinalIgnoreCase);
                                                 if (!string.Equals(calendarUpdate, "true", StringComparison.OrdinalIgnoreCase))
@@ -165,7 +165,7 @@ namespace Project_and_RenriVio_Synch
                                                         if (task.Fields.ContainsKey("taskUID"))
                                                         {
                                                             string sCheckTaskUID = task.Fields["taskUID"].ToString();
-                                                            // Lookup keys are lower-cased here and at line 228.
+                                                            // Lookup keys are lower-cased here and for the hidden task column.
                                                             // The dictionary from GetMPPTasksDictionary must
                                                             // therefore be keyed in lower case, or every task is
                                                             // skipped. A task whose UID no longer maps to a live
@@ -182,12 +182,12 @@ namespace Project_and_RenriVio_Synch
                                                         dtRow["Task Name"] = task.Name.ToString();
                                                         foreach (var item in dictRenriVioToMPPMappings)
                                                         {
-                                                            string tempItemValue = item.Value;
+                                                            string mappedFieldName = item.Value;
                                                             if (MSProjectFields.FieldsNeedingSpaces.Contains(item.Value))
                                                             {
-                                                                tempItemValue = AddSpacesToFieldName(tempItemValue);
+                                                                mappedFieldName = AddSpacesToFieldName(mappedFieldName);
                                                             }
-                                                            PjField MPPField = ((_MSProject)_App).FieldNameToFieldConstant(tempItemValue, PjFieldType.pjTask);
+                                                            PjField MPPField = _App.FieldNameToFieldConstant(mappedFieldName, PjFieldType.pjTask);
                                                             String sRealFieldName = _App.FieldConstantToFieldName(MPPField);
 
                                                             if (!String.IsNullOrEmpty(sRealFieldName) && dt.Columns.Contains(sRealFieldName))
@@ -236,19 +236,19 @@ namespace Project_and_RenriVio_Synch
                                                                         var choiceValue = RenriVioTaskChoiceFieldList[item.Key];
                                                                         if (!string.IsNullOrEmpty(choiceValue))
                                                                         {
-                                                                            Dictionary<string, string> ChoiceJsoBJ = JsonConvert.DeserializeObject<Dictionary<string, string>>(choiceValue);
-                                                                            if (ChoiceJsoBJ != null)
+                                                                            Dictionary<string, string> choices = JsonConvert.DeserializeObject<Dictionary<string, string>>(choiceValue);
+                                                                            if (choices != null)
                                                                             {
                                                                                 // If no choice key matches, the value is kept as it
                                                                                 // came.
-                                                                                var item2 = ChoiceJsoBJ.Where(x => x.Key == stringValue).FirstOrDefault();
-                                                                                stringValue = item2.Value ?? stringValue;
+                                                                                var choice = choices.Where(x => x.Key == stringValue).FirstOrDefault();
+                                                                                stringValue = choice.Value ?? stringValue;
                                                                             }
                                                                         }
                                                                     }
 
                                                                     // use Progress Bucket Code if availble instead of value selected
-                                                                    if (RenriVioTaskFieldList.ContainsKey(item.Key) && ((object)RenriVioTaskFieldList[item.Key]["ColumnType"]).ToString() == "11")
+                                                                    if (RenriVioTaskFieldList.ContainsKey(item.Key) && RenriVioTaskFieldList[item.Key]["ColumnType"].ToString() == "11")
                                                                     {
                                                                         if (stringValue.Contains("|"))
                                                                         {
@@ -367,18 +367,18 @@ namespace Project_and_RenriVio_Synch
                                                         // form's set is non-empty, so a form that ends with
                                                         // an empty set leaves the previous state in place.
                                                         FormUpdateTasks fm = new FormUpdateTasks(_selectedTasksOnUpdateDict, _rejectedTasksOnUpdateDict);
-                                                        DataGridViewCheckBoxColumn col = new DataGridViewCheckBoxColumn();
-                                                        col.Name = "Select"; col.HeaderText = "Accept"; col.ReadOnly = false;
+                                                        DataGridViewCheckBoxColumn acceptColumn = new DataGridViewCheckBoxColumn();
+                                                        acceptColumn.Name = "Select"; acceptColumn.HeaderText = "Accept"; acceptColumn.ReadOnly = false;
 
-                                                        DataGridViewCheckBoxColumn col2 = new DataGridViewCheckBoxColumn();
-                                                        col2.Name = "Reject"; col2.HeaderText = "Reject"; col2.ReadOnly = false;
+                                                        DataGridViewCheckBoxColumn rejectColumn = new DataGridViewCheckBoxColumn();
+                                                        rejectColumn.Name = "Reject"; rejectColumn.HeaderText = "Reject"; rejectColumn.ReadOnly = false;
 
                                                         fm.dataGridView1.Columns.Clear();
                                                         // The checkbox columns are inserted before
                                                         // DataSource is bound, so Accept and Reject come
                                                         // first, ahead of the table's columns.
-                                                        fm.dataGridView1.Columns.Insert(0, col);
-                                                        fm.dataGridView1.Columns.Insert(1, col2);
+                                                        fm.dataGridView1.Columns.Insert(0, acceptColumn);
+                                                        fm.dataGridView1.Columns.Insert(1, rejectColumn);
                                                         fm.dataGridView1.DataSource = dt;
                                                         // These column names must stay identical to those
                                                         // added to the DataTable above. Otherwise the
@@ -398,11 +398,11 @@ namespace Project_and_RenriVio_Synch
                                                             // can be edited.
                                                             if (!(column is DataGridViewCheckBoxColumn))
                                                             {
-                                                                DataGridViewColumn cell = (DataGridViewColumn)(column);
-                                                                cell.ReadOnly = true;
-                                                                cell.SortMode = DataGridViewColumnSortMode.NotSortable;
-                                                                cell.HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleCenter;
-                                                                cell.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;
+                                                                DataGridViewColumn gridColumn = (DataGridViewColumn)column;
+                                                                gridColumn.ReadOnly = true;
+                                                                gridColumn.SortMode = DataGridViewColumnSortMode.NotSortable;
+                                                                gridColumn.HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleCenter;
+                                                                gridColumn.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;
                                                             }
                                                         }
                                                         fm.dataGridView1.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;

@@ -97,25 +97,25 @@ namespace Project_and_RenriVio_Synch
         {
             // Only a string-typed property with this exact name counts; a property of another type
             // is treated as missing.
-            string _savedRenriVioInstanceURLKey = GetSavedMPPCustomDocumentPropertyValue("RenriVio Instance URL", MsoDocProperties.msoPropertyTypeString);
-            if (string.IsNullOrEmpty(_savedRenriVioInstanceURLKey))
+            string savedInstanceURL = GetSavedMPPCustomDocumentPropertyValue("RenriVio Instance URL", MsoDocProperties.msoPropertyTypeString);
+            if (string.IsNullOrEmpty(savedInstanceURL))
             {
-                string _instanceQueryResult = PromptRenriVioInstance(locations); 
-                if (!string.IsNullOrEmpty(_instanceQueryResult))
+                string instanceQueryResult = PromptRenriVioInstance(locations); 
+                if (!string.IsNullOrEmpty(instanceQueryResult))
                 {
                     // Stored in the plan file itself, so the choice travels with the file and is
                     // not prompted again.
-                    SaveToMPPCustomDocumentProperties("RenriVio Instance URL", _instanceQueryResult, MsoDocProperties.msoPropertyTypeString);
-                    _savedRenriVioInstanceURLKey = _instanceQueryResult;
+                    SaveToMPPCustomDocumentProperties("RenriVio Instance URL", instanceQueryResult, MsoDocProperties.msoPropertyTypeString);
+                    savedInstanceURL = instanceQueryResult;
                 }
                 else
                 {
                     // Nothing is saved on cancel or failure, so the prompt returns on the next
                     // start.
-                    _savedRenriVioInstanceURLKey = string.Empty;
+                    savedInstanceURL = string.Empty;
                 }
             }
-            return _savedRenriVioInstanceURLKey;
+            return savedInstanceURL;
         }
 
         private string GetPropertyFromMemory(string property)
@@ -265,9 +265,8 @@ namespace Project_and_RenriVio_Synch
                 RenriVioCode code = new RenriVioCode(_renriVioInstanceURL, cookies, orgId);
                 return code.IsGroupValid(orgId);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-               string value =  ex.Message;
                 return false;
             }
         }
@@ -284,8 +283,8 @@ namespace Project_and_RenriVio_Synch
 
         private bool IsRenriVioPlanIDMapped()
         {
-            string mPPMapping = GetSavedMPPCustomDocumentPropertyValue("RenriVio Plan ID", MsoDocProperties.msoPropertyTypeString);
-            if (!string.IsNullOrEmpty(mPPMapping))
+            string savedPlanID = GetSavedMPPCustomDocumentPropertyValue("RenriVio Plan ID", MsoDocProperties.msoPropertyTypeString);
+            if (!string.IsNullOrEmpty(savedPlanID))
             {
                 return true;
             }
@@ -294,10 +293,10 @@ namespace Project_and_RenriVio_Synch
 
         private bool ShowMapResources()
         {
-            string MapResources = GetSavedMPPCustomDocumentPropertyValue("Show Map Resources", MsoDocProperties.msoPropertyTypeString);
+            string showMapResources = GetSavedMPPCustomDocumentPropertyValue("Show Map Resources", MsoDocProperties.msoPropertyTypeString);
             // A missing property counts as true, so resources are shown by default; any text other
             // than "true" turns them off.
-            if (MapResources == "true" || string.IsNullOrEmpty(MapResources))
+            if (showMapResources == "true" || string.IsNullOrEmpty(showMapResources))
             {
                 return true;
             }
@@ -468,8 +467,8 @@ namespace Project_and_RenriVio_Synch
                     // one is restored and brought forward.
                     if (IsFormOpenShared("Download Update")) { return; }
 
-                    FormDownloadUpdatePrompt _newVersionPrompt = new FormDownloadUpdatePrompt(url, newVersion, formattedVersion);
-                    _newVersionPrompt.ShowDialog();
+                    FormDownloadUpdatePrompt newVersionPrompt = new FormDownloadUpdatePrompt(url, newVersion, formattedVersion);
+                    newVersionPrompt.ShowDialog();
                 }
                 else
                 {

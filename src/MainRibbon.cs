@@ -57,22 +57,22 @@ namespace Project_and_RenriVio_Synch
             else if (control.Id == "About_Info")
             {
                 var addInVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString().Split('.').ToList();
-                var latestAddInVersion = addInVersion[0] + "." + addInVersion[1] + "." + addInVersion[2];
+                var installedAddInVersion = addInVersion[0] + "." + addInVersion[1] + "." + addInVersion[2];
                 string serverVersion = MSProjectApplication.GetLatestVersionNumber();
                 if (!string.IsNullOrEmpty(serverVersion))
                 {
                     // Throws if the server string is not a valid version.
                     var newVersion = new Version(serverVersion);
-                    var currVersion = new Version(latestAddInVersion);
+                    var currVersion = new Version(installedAddInVersion);
                     string msgInfo = "RenriVio add-in for Microsoft Project Desktop\n";
                     if (currVersion.CompareTo(newVersion) < 0)
                     {
-                        msgInfo = msgInfo + "Installed Version: " + latestAddInVersion + " (Version " + serverVersion + " is available)\n";
+                        msgInfo = msgInfo + "Installed Version: " + installedAddInVersion + " (Version " + serverVersion + " is available)\n";
                         msgInfo += "Please go to settings to download the latest update.\n";
                     }
                     else
                     {
-                        msgInfo = msgInfo + "Installed Version: " + latestAddInVersion + " (Latest Version)\n";
+                        msgInfo = msgInfo + "Installed Version: " + installedAddInVersion + " (Latest Version)\n";
                     }
                     MessageBox.Show(msgInfo, "RenriVio Add-in Version");
                 }

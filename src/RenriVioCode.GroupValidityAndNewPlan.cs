@@ -19,10 +19,10 @@ namespace Project_and_RenriVio_Synch
                 {
                     return false;
                 }
-                var Config = JsonConvert.DeserializeObject(configResult.ToString());
+                var config = JsonConvert.DeserializeObject(configResult.ToString());
                 // Config is dynamic, so a response without an id field throws at runtime rather
                 // than returning false.
-                if (Config.id.ToString() == configId)
+                if (config.id.ToString() == configId)
                 {
                     return true;
                 }
@@ -34,15 +34,15 @@ namespace Project_and_RenriVio_Synch
         {
             RenriVioClient oc = new RenriVioClient(_renriVioInstanceURL, _cookies);
             // Serializes to {"WorkPlan":{"Name":planName}}.
-            dynamic WPresult = new ExpandoObject();
-            WPresult.WorkPlan = new ExpandoObject();
-            WPresult.WorkPlan.Name = planName;
+            dynamic newPlan = new ExpandoObject();
+            newPlan.WorkPlan = new ExpandoObject();
+            newPlan.WorkPlan.Name = planName;
 
             //Execute the POST workplan query on RenriVio
-            dynamic result = oc.ExecuteQuery("workplan", "POST", JsonConvert.SerializeObject(WPresult), _configID);
+            dynamic result = oc.ExecuteQuery("workplan", "POST", JsonConvert.SerializeObject(newPlan), _configID);
             // Throws if the reply is not a JSON object.
             var parsedResult = JObject.Parse(result);
-            return ((string)(parsedResult.id.ToString()));
+            return parsedResult.id.ToString();
         }
 
     }

@@ -212,24 +212,24 @@ namespace Project_and_RenriVio_Synch
             if (!string.IsNullOrEmpty(result))
             {
 
-                JObject theDamnObject = JsonConvert.DeserializeObject<JObject>(result);
+                JObject findResult = JsonConvert.DeserializeObject<JObject>(result);
 
-                // If the response has no "Items" array, r is null and the foreach below throws a
+                // If the response has no "Items" array, plans is null and the foreach below throws a
                 // NullReferenceException.
-                var r = theDamnObject["Items"] as JArray;
+                var plans = findResult["Items"] as JArray;
 
                 DataTable dataTable = new DataTable("Plans");
                 dataTable.Columns.Add("PlanId_Hidden");
                 dataTable.Columns.Add("Plan Name");
 
-                foreach (JToken v in r)
+                foreach (JToken plan in plans)
                 {
                     // A plan with no "Archived" field counts as active; Convert.ToBoolean throws
                     // on any text other than "True" or "False", and nothing here catches it.
-                    if (v["Archived"] == null || !Convert.ToBoolean(v["Archived"].ToString()))
+                    if (plan["Archived"] == null || !Convert.ToBoolean(plan["Archived"].ToString()))
                     {
-                        string planName = v["Name"].ToString();
-                        string planId = v["id"].ToString();
+                        string planName = plan["Name"].ToString();
+                        string planId = plan["id"].ToString();
 
                         // A name match is offered before the plan is added to the list, so a Yes
                         // returns at once and skips the picker for all later plans.

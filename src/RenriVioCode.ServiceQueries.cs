@@ -29,7 +29,7 @@ namespace Project_and_RenriVio_Synch
             Dictionary<string, JToken> groupTaskFieldsList = new Dictionary<string, JToken>();
             // The unauthorized check compares against the exact reply text, so any change in that
             // wording lets it reach JArray.Parse and fail there instead of raising this message.
-            string fieldsList = ((dynamic)opClient.ExecuteQuery("tasks/fields", "GET", null, _configID, false, "application/json", false));
+            string fieldsList = opClient.ExecuteQuery("tasks/fields", "GET", null, _configID, false, "application/json", false);
             if (fieldsList == "You are unauthorized to access this resource") throw new Exception(fieldsList);
             // An empty reply or the literal text "null" yields an empty dictionary rather than an
             // error.
@@ -46,19 +46,19 @@ namespace Project_and_RenriVio_Synch
         public dynamic GetMPPConnectorFieldsMapping()
         {
             var opClient = new RenriVioClient(_renriVioInstanceURL, _cookies);
-            string ppAppGuid = "298869b2-8622-49fc-9c95-75392ad84fba";
-            string groupAppData = ((dynamic)opClient.ExecuteQuery("apps/subs/" + ppAppGuid, "GET", null, _configID, false, "application/json", false));
+            string connectorAppGuid = "298869b2-8622-49fc-9c95-75392ad84fba";
+            string groupAppData = opClient.ExecuteQuery("apps/subs/" + connectorAppGuid, "GET", null, _configID, false, "application/json", false);
             // A reply of "null" or empty means the connector app is not subscribed, so the mapping
             // is null rather than an error.
             if (!String.IsNullOrEmpty(groupAppData) && groupAppData != "null")
             {
-                JObject ppAppData = JObject.Parse(groupAppData);
+                JObject connectorAppData = JObject.Parse(groupAppData);
                 // Null is returned in three cases: no app data, no AppProperties, or no
                 // FieldMapping; callers cannot tell them apart.
-                if (ppAppData["AppProperties"] != null) // Project Connect for SharePoint installed
+                if (connectorAppData["AppProperties"] != null) // Project Connect for SharePoint installed
                 {
-                    if (ppAppData["AppProperties"]["FieldMapping"] == null) return null; // Project Connect for SharePoint is not configured for any group
-                    else return JArray.Parse(ppAppData["AppProperties"]["FieldMapping"].ToString());
+                    if (connectorAppData["AppProperties"]["FieldMapping"] == null) return null; // Project Connect for SharePoint is not configured for any group
+                    else return JArray.Parse(connectorAppData["AppProperties"]["FieldMapping"].ToString());
                 }
             }
             return null; //Project Connect for SharePoint is not installed
@@ -98,8 +98,8 @@ namespace Project_and_RenriVio_Synch
         public bool IsProjectConnectAppInstalled()
         {
             var opClient = new RenriVioClient(_renriVioInstanceURL, _cookies);
-            string ppAppGuid = "298869b2-8622-49fc-9c95-75392ad84fba";
-            string groupAppData = ((dynamic)opClient.ExecuteQuery("apps/subs/" + ppAppGuid, "GET", null, _configID, false, "application/json", false));
+            string connectorAppGuid = "298869b2-8622-49fc-9c95-75392ad84fba";
+            string groupAppData = opClient.ExecuteQuery("apps/subs/" + connectorAppGuid, "GET", null, _configID, false, "application/json", false);
             // An empty reply counts as not installed, as the literal reply "null" does.
             return (!String.IsNullOrEmpty(groupAppData) && groupAppData != "null");
         }
@@ -109,7 +109,7 @@ namespace Project_and_RenriVio_Synch
             var opClient = new RenriVioClient(_renriVioInstanceURL, _cookies);
             try
             {
-                var groupResourcesResult = ((dynamic)opClient.ExecuteQuery("resources", "GET", null, _configID, false, "application/json", false));
+                var groupResourcesResult = opClient.ExecuteQuery("resources", "GET", null, _configID, false, "application/json", false);
 
                 // The unauthorized text is turned into an exception so callers do not treat the
                 // message as resource data.
@@ -132,7 +132,7 @@ namespace Project_and_RenriVio_Synch
             var opClient = new RenriVioClient(_renriVioInstanceURL, _cookies);
             try
             {
-                var costCategoriesResult = ((dynamic)opClient.ExecuteQuery("cost/categories", "GET", null, _configID, false, "application/json", false));
+                var costCategoriesResult = opClient.ExecuteQuery("cost/categories", "GET", null, _configID, false, "application/json", false);
 
                 if(costCategoriesResult.ToString() == "You are unauthorized to access this resource")
                 {
@@ -153,7 +153,7 @@ namespace Project_and_RenriVio_Synch
             {
                 Dictionary<string, string> resourceFieldsList = new Dictionary<string, string>();
                 //get group resources fields
-                var groupResourcesFieldsResult = ((dynamic)opClient.ExecuteQuery("resources/fields", "GET", null, _configID, false, "application/json", false));
+                var groupResourcesFieldsResult = opClient.ExecuteQuery("resources/fields", "GET", null, _configID, false, "application/json", false);
                 // If the reply is not a JSON array, JArray.Parse throws and the catch below passes
                 // on only the message.
                 foreach (JToken resourceField in JArray.Parse(groupResourcesFieldsResult))
@@ -225,8 +225,7 @@ namespace Project_and_RenriVio_Synch
             try
             {
                 // Any failure, including a malformed user id, returns null instead of throwing.
-                var resourceResults = ((dynamic)opClient.ExecuteQuery("resources/" + userid, "GET", null, _configID, false, "application/json", false));
-                return resourceResults;
+                return opClient.ExecuteQuery("resources/" + userid, "GET", null, _configID, false, "application/json", false);
             }
             catch (Exception)
             {
@@ -241,7 +240,7 @@ namespace Project_and_RenriVio_Synch
             try
             {
                 // Only tasks with pending updates are requested, not the whole plan.
-                return ((dynamic)opClient.ExecuteQuery("workplan/" + planID + "/tasks?HasUpdates=true", "GET", null, _configID, true, "application/json", false));
+                return opClient.ExecuteQuery("workplan/" + planID + "/tasks?HasUpdates=true", "GET", null, _configID, true, "application/json", false);
             }
             catch (Exception ex)
             {

@@ -40,7 +40,7 @@ namespace Project_and_RenriVio_Synch
                         newWorkType.WorkTypeId = workType.Id.ToString();
                         // ListType arrives as a numeric code; comparing its string form means a
                         // value of 2 matches case "2".
-                        string type = workType.ListType.ToString() as string;
+                        string type = workType.ListType.ToString();
                         if (type != null)
                         {
                             // A code outside 0–3 matches no case, so ListType keeps its default

@@ -50,7 +50,7 @@ namespace Project_and_RenriVio_Synch.Forms
 
                 Directory.CreateDirectory(_userLocalPathWebView);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // If the per-user folder cannot be created, the system temp folder is used
                 // instead.
@@ -70,15 +70,9 @@ namespace Project_and_RenriVio_Synch.Forms
         /// </summary>
         public async void InitializeWebView2Async()
         {
-            var currAssembly = Assembly.GetExecutingAssembly();
-            var currAssemblyPath = currAssembly.Location;
-
-            var uri = new Uri(currAssembly.CodeBase);
-            System.IO.Path.GetDirectoryName(uri.LocalPath.ToString());
-
             // Lets WebView2 sign in with the Windows primary account where the sign-in page
             // supports single sign-on.
-            var env_opt = new CoreWebView2EnvironmentOptions
+            var envOptions = new CoreWebView2EnvironmentOptions
             {
                 AllowSingleSignOnUsingOSPrimaryAccount = true
             };
@@ -88,7 +82,7 @@ namespace Project_and_RenriVio_Synch.Forms
             var env = await CoreWebView2Environment.CreateAsync(
                null,
                _userLocalPathWebView,
-               env_opt
+               envOptions
                );
 
             await RenriVioSignInWebView.EnsureCoreWebView2Async(env);

@@ -199,7 +199,6 @@ namespace Microsoft.Office.Interop.MSProject
     public enum PjValueListItem { pjValueListValue, pjValueListDescription }
     public enum PjCalculation { pjManual, pjAutomatic }
     public enum PjFileFormat { pjMPP }
-    public enum PjUnit { pjHour, pjDay }
     public enum PjWeekday { pjSunday = 1, pjMonday, pjTuesday, pjWednesday, pjThursday, pjFriday, pjSaturday }
     public enum PjExceptionType { pjDaily = 1 }
     public enum PjResourceTypes { pjResourceTypeWork, pjResourceTypeMaterial, pjResourceTypeCost }

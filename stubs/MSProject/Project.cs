@@ -56,8 +56,6 @@ namespace Microsoft.Office.Interop.MSProject
         public dynamic CustomDocumentProperties => new DocumentProperties(DocumentPropertyList);
         public dynamic HoursPerDay => hoursPerDay;
         public string CurrencySymbol => "$";
-        public dynamic DefaultDurationUnits => PjUnit.pjDay;
-        public dynamic DefaultWorkUnits => PjUnit.pjHour;
         public dynamic DefaultStartTime => DateTime.Today.AddHours(8);
         public dynamic DefaultFinishTime => DateTime.Today.AddHours(17);
         public dynamic LastSaveDate => SaveDate;
