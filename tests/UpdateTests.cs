@@ -29,11 +29,7 @@ namespace Project_and_RenriVio_Synch.Tests
             }, project => project["Resources"][0]["Text30"] = Dana))
             {
                 session.Service.SetTrial(GroupId, true);
-                session.Click("Update_Synch",
-                    ("Update Tasks", form => Decide(form, "Survey pier")),
-                    ("Update Task Progress", Press("Close")),
-                    ("Republish Tasks", Press("No")));
-                session.App.FileSave();
+                UpdateAndSave(session, "Survey pier");
 
                 MSProject.Task accepted = Task(session, "Replace decking"), rejected = Task(session, "Survey pier"), created = Task(session, "Inspect piles");
                 Assert.Equal(60.0, (double)accepted.PercentComplete);
@@ -74,11 +70,7 @@ namespace Project_and_RenriVio_Synch.Tests
             }))
             {
                 session.Service.SetTrial(GroupId, true);
-                session.Click("Update_Synch",
-                    ("Update Tasks", form => Decide(form, null)),
-                    ("Update Task Progress", Press("Close")),
-                    ("Republish Tasks", Press("No")));
-                session.App.FileSave();
+                UpdateAndSave(session, null);
                 Assert.Equal(text2, Task(session, "Replace decking").GetField(MSProject.PjField.pjTaskText2));
                 Assert.Equal(60.0, (double)Task(session, "Replace decking").PercentComplete);
             }
@@ -97,11 +89,7 @@ namespace Project_and_RenriVio_Synch.Tests
                     project["Tasks"][2]["Guid"] = project["Tasks"][3]["Guid"] = "F0E1D2C3-B4A5-4968-8776-655443322102"))
                 {
                     session.Service.SetTrial(GroupId, true);
-                    session.Click("Update_Synch",
-                        ("Update Tasks", form => Decide(form, null)),
-                        ("Update Task Progress", Press("Close")),
-                        ("Republish Tasks", Press("No")));
-                    session.App.FileSave();
+                    UpdateAndSave(session, null);
                     Assert.Equal(new DateTime(2026, 3, 20, 17, 0, 0), (DateTime)Task(session, "Replace decking").Finish);
                     Assert.Equal(0.0, (double)Task(session, "Paint railings").PercentComplete);
                 }
@@ -192,6 +180,16 @@ namespace Project_and_RenriVio_Synch.Tests
                 row.Cells[(string)row.Cells["Task Name"].Value == reject ? "Reject" : "Select"].Value = true;
             }
             Press("Update")(form);
+        }
+
+        // Runs Update with those decisions, declines the republish and saves, which sends the approvals.
+        private static void UpdateAndSave(AddInSession session, string reject)
+        {
+            session.Click("Update_Synch",
+                ("Update Tasks", form => Decide(form, reject)),
+                ("Update Task Progress", Press("Close")),
+                ("Republish Tasks", Press("No")));
+            session.App.FileSave();
         }
 
         private static MSProject.Task Task(AddInSession session, string name) =>
